@@ -23,7 +23,7 @@ public class CreateServerScene : MonoBehaviour {
 	UdpClient u = new UdpClient(Convert.ToInt32(7233));
 	u.EnableBroadcast = true;
 	Byte[] senddata = Encoding.Unicode.GetBytes("connection test");	
-	u.Send(senddata, senddata.Length, new IPEndPoint(IPAddress.Broadcast,7233));
+	u.Send(senddata, senddata.Length, new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") ?? IPAddress.Broadcast.ToString()),7233));
 	u.Close();
 	u = null;
 

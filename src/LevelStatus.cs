@@ -539,7 +539,7 @@ public class LevelStatus : MonoBehaviour
 
         waveText.gameObject.active = false;
 
-        timeOnLevelLoad = EPP.GetFloat("PP_TimeLevel", 0.0f);
+        timeOnLevelLoad = EPP.GetFloat("PPS_TimeLevel", 0.0f);
         spawnPositionsNumber = enemyRespawnPointsList.Length;
         kamikazePoolCount = PoolKamikazeEnemiesParent.childCount;
         shootingPoolCount = PoolShootingEnemiesParent.childCount;
@@ -1253,9 +1253,8 @@ public class LevelStatus : MonoBehaviour
             if (nextRespawnPointIndex == -1) {
                 Debug.LogError("Next respawn point not set right");
             }
-            // The index is never greater than Length, so this branch cannot reset a -1. After the
-            // error above, a -1 reaches the array access below and throws.
-            if (nextRespawnPointIndex > respawnPointsList.Length) {
+            // With no point ahead (-1), fall back to the first one instead of indexing -1.
+            if (nextRespawnPointIndex < 0) {
                 Debug.LogError("next respawn point not found");
                 nextRespawnPointIndex = 0;
             }
@@ -1277,7 +1276,7 @@ public class LevelStatus : MonoBehaviour
             if (nextRespawnPointIndex == -1) {
                 Debug.LogError("Next respawn point not set right");
             }
-            if (nextRespawnPointIndex > respawnPointsList.Length) {
+            if (nextRespawnPointIndex < 0) {
                 Debug.LogError("next respawn point not found");
                 nextRespawnPointIndex = 0;
             }

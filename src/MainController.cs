@@ -2191,7 +2191,7 @@ public class MainController : MonoBehaviour
 		showPads = (EPP.GetInt("PP_ShowPads", 1) == 1);
 		movingPads = (EPP.GetInt("PP_MovingPads", 0) == 1);
 		
-		fixedPads = (EPP.GetInt("PP_MovingPads", 0) == 1);
+		fixedPads = (EPP.GetInt("PP_FixedPads", 0) == 1);
 		
 		if (movingPads) {
 			movingPadsButton.renderer.material.color = Color.green;

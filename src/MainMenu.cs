@@ -643,7 +643,7 @@ public class MainMenu : MonoBehaviour
 		delegateJoinServer = OnJoinedServer;
 		hostInfoMessagesReceived = new List<HostInfo>();
 		StartCoroutine(GetInfoAboutWifiFromSiteAndConstantlyCheckForWifi());
-		Utils.SetScreenOrientation(fullScreenUseOfCamera: false);
+		Utils.SetScreenOrientation(inUpdate: false);
 		if (EPP.GetInt("PP_JohnGoreUnlocked", 0) == 0)
 		{
 			johnGoreLocked = true;
@@ -1819,7 +1819,7 @@ public class MainMenu : MonoBehaviour
 
 	private IEnumerator UpdateTouch()
 	{
-		Utils.SetScreenOrientation(fullScreenUseOfCamera: true);
+		Utils.SetScreenOrientation(inUpdate: true);
 		if (Utils.PlaystationPhone)
 		{
 			InputGUI.CheckForInputActivity(mainMenuCamera, ref currentColliderNode, escapeColliderNode, base.audio, soundMenuSwitchButton);

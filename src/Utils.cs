@@ -107,7 +107,7 @@ class Utils
 	{
 		// Spins on the calling thread until the ping reports done or about 2 seconds of real time
 		// pass. realtimeSinceStartup keeps advancing within a frame, unlike Time.time.
-		Ping pingSender = new Ping("74.125.79.99");
+		Ping pingSender = new Ping(Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") ?? "74.125.79.99");
 		
 		float old_time = Time.realtimeSinceStartup;
 		

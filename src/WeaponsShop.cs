@@ -1537,7 +1537,7 @@ public class WeaponsShop : MonoBehaviour
 		// A. If both B and C are occupied, or the weapon is not in the grid, nothing happens.
 		if (!weaponStats[currentWeaponDetails].weaponEquiped)
 		{
-			int weaponSlotBeingDragged = -1;
+			weaponSlotBeingDragged = -1;
 			for (int i = 1; i < (totalWeaponSlots + 1); i++)
 			{
 				if (availableWeapons[i] == currentWeaponDetails)

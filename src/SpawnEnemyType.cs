@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum SpawnEnemyType {EnemyDemolition, EnemyShooting, EnemyBomber, EnemyFlamer, EnemyBoss};
