@@ -10,8 +10,9 @@ public static class Filler
 {
 	const int Columns = 24, Rows = 12, MaxDepth = 7;
 	static readonly Assembly Engine = typeof(GameObject).Assembly;
-	static readonly GameObject[] slots = new GameObject[Columns * Rows];
 	static Camera gridCamera;
+	static List<KeyValuePair<Rect, float>> taken = new List<KeyValuePair<Rect, float>>();
+	static int placed;
 
 	public static void Fill(List<GameObject> built)
 	{
@@ -30,6 +31,11 @@ public static class Filler
 		foreach (Camera cam in Object.FindObjectsOfType(typeof(Camera)))
 			if (gridCamera == null || (cam.gameObject.tag == "MainCamera" && gridCamera.gameObject.tag != "MainCamera"))
 				gridCamera = cam;
+		taken.Clear();
+		placed = 0;
+		if (gridCamera != null)
+			foreach (Collider c in Object.FindObjectsOfTypeAll(typeof(Collider)))
+				taken.Add(OnScreen(c.bounds));
 		foreach (Component c in scripts)
 			FillFields(c, 0, false);
 	}
@@ -159,27 +165,50 @@ public static class Filler
 		return a;
 	}
 
-	// A free slot of a grid in front of the scene's camera, far enough from the others that a tap hits it alone.
+	// The first grid cell in front of the scene's camera whose screen rect no collider covers yet, so a tap hits it alone.
 	static void Place(GameObject go)
 	{
-		int i = Array.FindIndex(slots, s => s == null);
-		if (i < 0)
-			return;
-		slots[i] = go;
-		float step = 1f / (Columns + 1), vx = (i % Columns + 1) * step, vy = 1f - (i / Columns + 1f) / (Rows + 1);
-		if (gridCamera != null)
+		float w = 1f / (Columns + 1), h = 1f / (Rows + 1);
+		if (gridCamera == null)
 		{
+			go.transform.position = new Vector3((placed % Columns + 1) * w * 13f - 6.5f, 3.45f - (placed / Columns + 1) * h * 6.9f, 10);
+			go.transform.localScale = Vector3.one * 0.3f;
+			placed++;
+			return;
+		}
+		// Cells clear of every collider first, then cells where whatever is on screen lies behind the placeholder.
+		for (int i = 0; i < 2 * Columns * Rows; i++)
+		{
+			float far = i < Columns * Rows ? float.MaxValue : 10.5f;
+			float vx = (i % Columns + 1) * w, vy = 1f - (i / Columns % Rows + 1) * h;
+			Rect cell = new Rect((vx - 0.3f * w) * Screen.width, (vy - 0.3f * h) * Screen.height, 0.6f * w * Screen.width, 0.6f * h * Screen.height);
+			if (taken.Exists(t => t.Value < far && t.Key.xMin < cell.xMax && cell.xMin < t.Key.xMax && t.Key.yMin < cell.yMax && cell.yMin < t.Key.yMax))
+				continue;
 			Vector3 p = gridCamera.ViewportToWorldPoint(new Vector3(vx, vy, 10));
-			float size = 0.6f * Mathf.Min((gridCamera.ViewportToWorldPoint(new Vector3(vx + step, vy, 10)) - p).magnitude,
-				(gridCamera.ViewportToWorldPoint(new Vector3(vx, vy + 1f / (Rows + 1), 10)) - p).magnitude);
 			go.transform.position = p;
 			go.transform.rotation = gridCamera.transform.rotation;
-			go.transform.localScale = Vector3.one * size;
+			go.transform.localScale = Vector3.one * 0.6f * Mathf.Min((gridCamera.ViewportToWorldPoint(new Vector3(vx + w, vy, 10)) - p).magnitude,
+				(gridCamera.ViewportToWorldPoint(new Vector3(vx, vy + h, 10)) - p).magnitude);
+			taken.Add(new KeyValuePair<Rect, float>(cell, 10));
+			return;
 		}
-		else
+	}
+
+	// The screen rect of a collider's bounds, as the grid camera sees it, and its nearest depth.
+	static KeyValuePair<Rect, float> OnScreen(Bounds b)
+	{
+		float near = float.MaxValue, x0 = float.MaxValue, y0 = float.MaxValue, x1 = float.MinValue, y1 = float.MinValue;
+		for (int i = 0; i < 8; i++)
 		{
-			go.transform.position = new Vector3((vx - 0.5f) * 13f, (vy - 0.5f) * 6.9f, 10);
-			go.transform.localScale = Vector3.one * 0.3f;
+			Vector3 s = gridCamera.WorldToScreenPoint(b.center + Vector3.Scale(b.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1)));
+			if (s.z <= 0)
+				continue;
+			near = Mathf.Min(near, s.z);
+			x0 = Mathf.Min(x0, s.x);
+			y0 = Mathf.Min(y0, s.y);
+			x1 = Mathf.Max(x1, s.x);
+			y1 = Mathf.Max(y1, s.y);
 		}
+		return new KeyValuePair<Rect, float>(x0 > x1 ? new Rect(-1, -1, 0, 0) : Rect.MinMaxRect(x0, y0, x1, y1), near);
 	}
 }
