@@ -53,7 +53,7 @@ public static class Filler
 	{
 		foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
-			if (f.IsInitOnly || f.IsNotSerialized || f.DeclaringType.Assembly == Engine || !Serialized(f.FieldType))
+			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.DeclaringType.Assembly == Engine || !Serialized(f.FieldType))
 				continue;
 			if (camerasOnly && f.FieldType != typeof(Camera))
 				continue;
@@ -87,7 +87,7 @@ public static class Filler
 
 	static bool Custom(Type t)
 	{
-		return t.IsClass && t.IsSerializable && !t.IsAbstract && !t.IsGenericType && t.Assembly != Engine
+		return t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && t.Assembly != Engine
 			&& t.Assembly == typeof(SplashScreen).Assembly && !typeof(Object).IsAssignableFrom(t)
 			&& !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null) != null;
 	}

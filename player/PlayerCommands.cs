@@ -78,6 +78,14 @@ public class PlayerCommands : IDisposable
 				GUI.TypedText = rest;
 				Frame();
 				break;
+			case "load":
+				int index;
+				if (int.TryParse(rest, out index))
+					Application.LoadLevel(index);
+				else
+					Application.LoadLevel(rest);
+				Frame();
+				break;
 			case "print":
 				Print(rest);
 				break;
@@ -138,7 +146,7 @@ public class PlayerCommands : IDisposable
 
 	static string OneLine(string s)
 	{
-		return s.Replace("\r", "").Replace("\n", " / ");
+		return s.TrimEnd().Replace("\r", "").Replace("\n", " / ");
 	}
 
 	// A touch that begins on one frame and ends on the next, at the object's point on screen.

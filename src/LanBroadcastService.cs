@@ -16,20 +16,20 @@ public class LanBroadcastService : MonoBehaviour
 	public string strToSend = "";
 	public string targetAddress = Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") ?? "255.255.255.255";
 	public int port = 25001;
-	// Wall-clock seconds; below MainMenu's serverSlotTimeout (0.9 s), so a listed host stays listed.
+	// Below MainMenu's serverSlotTimeout (0.9 s), so a listed host stays listed.
 	public float announceInterval = 0.5f;
 
 	private UdpClient announceClient;
 	private UdpClient searchClient;
 	private delJoinServer onServerFound;
-	private DateTime nextAnnounceTime;
+	private float nextAnnounceTime;
 
 	public void StartAnnounceBroadCasting()
 	{
 		StopBroadCasting();
 		announceClient = new UdpClient();
 		announceClient.EnableBroadcast = true;
-		nextAnnounceTime = DateTime.Now;
+		nextAnnounceTime = Time.realtimeSinceStartup;
 	}
 
 	public void StartSearchBroadCasting(delJoinServer callback)
@@ -55,9 +55,9 @@ public class LanBroadcastService : MonoBehaviour
 
 	void Update()
 	{
-		if (announceClient != null && DateTime.Now >= nextAnnounceTime)
+		if (announceClient != null && Time.realtimeSinceStartup >= nextAnnounceTime)
 		{
-			nextAnnounceTime = DateTime.Now.AddSeconds(announceInterval);
+			nextAnnounceTime = Time.realtimeSinceStartup + announceInterval;
 			byte[] data = Encoding.UTF8.GetBytes(strToSend);
 			announceClient.Send(data, data.Length, new IPEndPoint(IPAddress.Parse(targetAddress), port));
 		}
