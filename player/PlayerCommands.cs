@@ -13,6 +13,11 @@ public class PlayerCommands : IDisposable
 	Dictionary<Component, string> shownTexts = new Dictionary<Component, string>();
 	HashSet<string> shownGui = new HashSet<string>();
 	bool stopped;
+	// The start paces frames at 30 a second of real time, as a phone does (the game reads the clock
+	// too, and two Players on this machine must meet); tests step as fast as they can.
+	public static bool RealTime;
+	readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+	long frames;
 
 	public PlayerCommands(TextWriter output)
 	{
@@ -121,6 +126,8 @@ public class PlayerCommands : IDisposable
 	public void Frame()
 	{
 		Host.Step();
+		if (RealTime && ++frames * FrameTime * 1000 > clock.ElapsedMilliseconds)
+			System.Threading.Thread.Sleep((int)(frames * FrameTime * 1000 - clock.ElapsedMilliseconds));
 		var texts = new Dictionary<Component, string>();
 		foreach (TextMesh t in Object.FindObjectsOfType(typeof(TextMesh)))
 			if (t.renderer == null || t.renderer.enabled)

@@ -8,6 +8,7 @@ public static class Program
 	{
 		if (Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") == null)
 			Environment.SetEnvironmentVariable("GAME_NET_ADDRESS", "127.0.0.1");
+		PlayerCommands.RealTime = true;
 		using (TextReader script = args.Length > 0 ? File.OpenText(args[0]) : Console.In)
 			PlayerCommands.Run(script, Console.Out);
 		return 0;

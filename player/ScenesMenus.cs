@@ -118,6 +118,8 @@ public static partial class Scenes
 			"buttonConnectToIpAddress", "buttonSameDevice", "buttonLocalWiFi", "boundsDiffBack", "boundsMusic", "boundsSfx",
 			"boundsShowPads", "boundsTellFriend", "boundsCredits", "boundsOptionsBack" })
 			MenuSet(menu, name, MenuButton(name));
+		// Hidden until a saved game shows it: without one, Join takes its place.
+		menu.buttonLoadGame.gameObject.SetActiveRecursively(false);
 		menu.buttonShowServerInfo = MenuButton("buttonShowServerInfo", typeof(TextMesh));
 		menu.JohnGoreLockedImage = MenuTarget("JohnGoreLockedImage", null).gameObject;
 		menu.textMeshAboutWifi = MenuText("textMeshAboutWifi", Obj("AboutWifiPanel").transform);

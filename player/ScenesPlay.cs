@@ -117,8 +117,17 @@ public static partial class Scenes
 		for (int i = 0; i < poolNames.Length; i++)
 		{
 			manager.poolParents[i] = Obj("Pool" + poolNames[i], pools.transform).transform;
-			foreach (GameObject effect in Children(manager.poolParents[i], poolNames[i], 4))
-				effect.active = false;
+			if (i != (int)AManager.PoolObjectType.PowerUpBoost)
+				foreach (GameObject effect in Children(manager.poolParents[i], poolNames[i], 4))
+					effect.active = false;
+		}
+		// The power-ups in the order they drop, the damage boost first.
+		int[] powerUpOrder = {3, 4, 5, 0, 1, 2};
+		foreach (int type in powerUpOrder)
+		{
+			GameObject boost = Obj("PowerUpBoost" + (PlayerUI.PowerUpType)type, manager.poolParents[(int)AManager.PoolObjectType.PowerUpBoost], typeof(MeshRenderer), typeof(PowerUp));
+			boost.GetComponent<PowerUp>().powerUpType = (PlayerUI.PowerUpType)type;
+			boost.active = false;
 		}
 
 		PauseMenu(main, view);
