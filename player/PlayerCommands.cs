@@ -201,7 +201,7 @@ public class PlayerCommands : IDisposable
 			output.WriteLine("no object " + name);
 			return;
 		}
-		string line = "print " + name + ": active " + found.active + ", position " + found.transform.position;
+		string line = "print " + name + ": active " + found.active + ", position " + found.transform.position + ", scale " + found.transform.localScale;
 		TextMesh mesh = (TextMesh)found.GetComponent(typeof(TextMesh));
 		if (mesh != null)
 			line += ", text \"" + OneLine(mesh.text) + "\"";

@@ -42,19 +42,25 @@ public static partial class Scenes
 		// Split screen copies two 64 x 64 heads into the atlas at (192, 0) and (192, 64).
 		menu.GuiAtlas = new Texture2D(256, 256);
 		MenuLoadingScreen(menu);
+		// Hidden until ShowLoadingScreen turns them on (the map never hides them itself).
+		menu.loadingScreen.SetActiveRecursively(false);
+		menu.LoadingText.gameObject.active = false;
+		foreach (Transform t in menu.tips)
+			t.gameObject.active = false;
 		MenuSaveMenu(menu, "saveGameOverwriteBlack", "emptySlotCampaign");
-		menu.weaponsShop_1P = MenuShop("1P", cam);
-		menu.weaponsShop_2P = MenuShop("2P", cam);
+		menu.weaponsShop_1P = WeaponsShopObject("1P", cam, false);
+		menu.weaponsShop_2P = WeaponsShopObject("2P", cam, false);
 	}
 
-	// A weapon shop of the level map: spends PP_TotalScore (survivalMode false), inactive until
-	// EnterShop activates it (and so runs its Awake).
-	static WeaponsShop MenuShop(string player, Camera cam)
+	// A weapon shop, inactive until EnterShop activates it (and so runs its Awake). Its parts lie in
+	// its own space on the menu grid's lower rows (local z = 10), so GamePlay can use it as a prefab.
+	public static WeaponsShop WeaponsShopObject(string player, Camera cam, bool survivalMode)
 	{
+		menuCell = 48;
 		GameObject go = Obj("WeaponsShop_" + player, typeof(AudioSource), typeof(WeaponsShop));
 		Transform t = go.transform;
 		WeaponsShop shop = go.GetComponent<WeaponsShop>();
-		shop.survivalMode = false;
+		shop.survivalMode = survivalMode;
 		shop.CameraRayCaster = cam;
 		shop.WeaponIconSlots = new Collider[11];
 		for (int i = 0; i < 11; i++)
@@ -70,6 +76,9 @@ public static partial class Scenes
 		shop.weaponsBackButton = MenuTarget("weaponsBackButton_" + player, t);
 		shop.WeaponBubbleGroup = Obj("WeaponBubbleGroup_" + player, t);
 		shop.WeaponBubbleBuy = MenuTarget("WeaponBubbleBuy_" + player, shop.WeaponBubbleGroup.transform).gameObject;
+		shop.AvailableMoneyText = MenuText("AvailableMoneyText_" + player, t);
+		foreach (string name in new string[] { "WeaponNameText", "WeaponCostText", "UpgradeText" })
+			MenuSet(shop, name, MenuText(name + "_" + player, shop.WeaponBubbleGroup.transform));
 		// Drags keep the icon at its depth in front of the camera.
 		shop.WeaponDragging = Obj("WeaponDragging_" + player, t, typeof(MeshRenderer));
 		shop.WeaponDragging.transform.position = new Vector3(0f, 0f, 10f);

@@ -23,14 +23,28 @@ public static partial class Scenes
 		return go.collider;
 	}
 
-	// A button whose child 0 is its picture: the menus play "appear" and "clicked" on it.
-	static Collider MenuButton(string name, params Type[] pictureParts)
+	// Buttons whose child 0 is their picture: the menus play "appear" and "clicked" on it.
+	static void MenuButtons(MonoBehaviour menu, Transform parent, params string[] names)
 	{
-		Collider c = MenuTarget(name, null);
-		GameObject picture = Obj(name + "Picture", c.transform, typeof(MeshRenderer), typeof(Animation));
-		foreach (Type t in pictureParts)
-			picture.AddComponent(t);
-		return c;
+		foreach (string name in names)
+		{
+			Collider c = MenuTarget(name, parent);
+			Obj(name + "Picture", c.transform, typeof(MeshRenderer), typeof(Animation));
+			MenuSet(menu, name, c);
+		}
+	}
+
+	static void MenuTargets(MonoBehaviour menu, Transform parent, params string[] names)
+	{
+		foreach (string name in names)
+			MenuSet(menu, name, MenuTarget(name, parent));
+	}
+
+	static Transform MenuGroup(MonoBehaviour menu, string name, Transform parent)
+	{
+		GameObject go = Obj(name, parent);
+		MenuSet(menu, name, go);
+		return go.transform;
 	}
 
 	static TextMesh MenuText(string name, Transform parent)
@@ -113,15 +127,30 @@ public static partial class Scenes
 		MainMenu menu = go.GetComponent<MainMenu>();
 		menu.mainMenuCamera = cam.camera;
 		menu.lanBroadcastService = go.GetComponent<LanBroadcastService>();
-		foreach (string name in new string[] { "buttonSinglePlayer", "buttonMultiPlayer", "buttonOptions", "buttonCrystal",
-			"buttonLeaderboards", "buttonNewGame", "buttonLoadGame", "buttonJoinGame", "buttonOnline", "buttonManualConnect",
-			"buttonConnectToIpAddress", "buttonSameDevice", "buttonLocalWiFi", "boundsDiffBack", "boundsMusic", "boundsSfx",
-			"boundsShowPads", "boundsTellFriend", "boundsCredits", "boundsOptionsBack" })
-			MenuSet(menu, name, MenuButton(name));
-		// Hidden until a saved game shows it: without one, Join takes its place.
-		menu.buttonLoadGame.gameObject.SetActiveRecursively(false);
-		menu.buttonShowServerInfo = MenuButton("buttonShowServerInfo", typeof(TextMesh));
+		Transform parent = MenuGroup(menu, "MainMenuParent", null);
+		MenuButtons(menu, MenuGroup(menu, "MainMenuButtonsGroup", MenuGroup(menu, "MainMenuGroup", parent)),
+			"buttonSinglePlayer", "buttonMultiPlayer", "buttonOptions", "buttonCrystal", "buttonLeaderboards");
+		MenuButtons(menu, MenuGroup(menu, "MainMenuNewLoadGameGroup", parent), "buttonNewGame", "buttonLoadGame", "buttonJoinGame", "buttonOnline");
+		MenuButtons(menu, MenuGroup(menu, "MainMenuMultiplayerModeGroup", parent), "buttonSameDevice", "buttonLocalWiFi");
+		MenuGroup(menu, "MainMenuBlackBackground", parent);
+		MenuButtons(menu, null, "buttonManualConnect", "buttonConnectToIpAddress");
+		MenuButtons(menu, MenuGroup(menu, "OptionsMenuGroup", null), "boundsMusic", "boundsSfx", "boundsShowPads", "boundsTellFriend", "boundsCredits", "boundsOptionsBack");
+		MenuTargets(menu, MenuGroup(menu, "ArcadeMercenarySelectGroup", null), "boundsArcade", "boundsMercenary", "ArcadeMercenarySurvivalButton", "ArcadeMercenaryBackButton");
+		MenuTargets(menu, MenuGroup(menu, "SurvivalModeSelectGroup", null), "SurvivalButtonClassic", "SurvivalButtonWave");
+		MenuTargets(menu, MenuGroup(menu, "GameInProgressButtonsGroup", null), "GameInProgressYes", "GameInProgressNo");
+		Transform characters = MenuGroup(menu, "CharacterSelectMenuGroup", MenuGroup(menu, "CharacterSelectGroup", null));
+		MenuTargets(menu, characters, "characterBob", "characterMiniGore", "characterScottish", "characterSanta", "characterSelectBackButton");
+		foreach (string name in new string[] { "CharacterTextBob", "CharacterTextJohn", "CharacterTextScottish", "CharacterTextSanta" })
+			MenuSet(menu, name, MenuText(name, characters));
+		Transform difficulty = MenuGroup(menu, "DifficultySelectMenuGroup", null);
+		MenuTargets(menu, difficulty, "boundsEasy", "boundsHard");
+		MenuButtons(menu, difficulty, "boundsDiffBack");
 		menu.JohnGoreLockedImage = MenuTarget("JohnGoreLockedImage", null).gameObject;
+		menu.CharacterTextJohnLocked = MenuText("CharacterTextJohnLocked", null);
+		menu.CharacterTextJohnLocked.text = "Locked\nFinish the story";
+		menu.SelectPlayerOneTwoText = MenuText("SelectPlayerOneTwoText", null);
+		MenuButtons(menu, null, "buttonShowServerInfo");
+		Add<TextMesh>(menu.buttonShowServerInfo.transform.GetChild(0).gameObject);
 		menu.textMeshAboutWifi = MenuText("textMeshAboutWifi", Obj("AboutWifiPanel").transform);
 		menu.serverFullGroup = Obj("serverFullGroup");
 		MenuText("Text Server Full", menu.serverFullGroup.transform);
@@ -135,7 +164,20 @@ public static partial class Scenes
 			Obj("Slot_Short_Thumb", slot.transform, typeof(MeshRenderer));
 		}
 		MenuLoadingScreen(menu);
+		menu.LoadingText.text = "Loading...";
 		MenuSaveMenu(menu, "saveGameOverwriteGroupBlack", "emptySlotStory");
+		// Hidden at start: every menu but the main buttons (the menu shows each when it is wanted).
+		foreach (string name in new string[] { "MainMenuBlackBackground", "MainMenuNewLoadGameGroup", "MainMenuMultiplayerModeGroup",
+			"OptionsMenuGroup", "ArcadeMercenarySelectGroup", "SurvivalModeSelectGroup", "GameInProgressButtonsGroup", "CharacterSelectGroup",
+			"DifficultySelectMenuGroup", "loadingScreen" })
+			((GameObject)menu.GetType().GetField(name).GetValue(menu)).SetActiveRecursively(false);
+		foreach (Component c in new Component[] { menu.buttonManualConnect, menu.buttonConnectToIpAddress, menu.JohnGoreLockedImage.transform,
+			menu.CharacterTextJohnLocked, menu.SelectPlayerOneTwoText, menu.buttonShowServerInfo, menu.textMeshAboutWifi.transform.parent,
+			menu.serverFullGroup.transform, hosts, menu.LoadingText, menu.saveGameMenuGroup })
+			c.gameObject.SetActiveRecursively(false);
+		foreach (Transform t in menu.tips)
+			t.gameObject.SetActiveRecursively(false);
+		foreach (string name in new string[] { "BubbleArcadeInfo", "BubbleMercenaryInfo", "BGCredits", "CreditsMenu1Group", "CreditsMenu2Group", "CreditsMenu3Group" })
+			MenuGroup(menu, name, null).gameObject.active = false;
 	}
-
 }

@@ -138,12 +138,8 @@ public static partial class Scenes
 		// HUD GUI parts: the level clock, a resized texture, and the three debug areas.
 		Obj("Timer", typeof(GUIText), typeof(Timer));
 		Obj("GUITextureAutoResize", typeof(GUITexture), typeof(GUITextureAutoResize)).GetComponent<GUITexture>().pixelInset = new Rect(10f, 20f, 100f, 50f);
-		Type debugArea = typeof(MainController).Assembly.GetType("DebugButtonArea");
-		foreach (object type in Enum.GetValues(debugArea.GetNestedType("GUIDebugType")))
-		{
-			Component area = Obj("DebugButtonArea" + type, typeof(GUITexture), debugArea).GetComponent(debugArea);
-			debugArea.GetField("guiDebugType").SetValue(area, type);
-		}
+		foreach (DebugButtonArea.GUIDebugType type in Enum.GetValues(typeof(DebugButtonArea.GUIDebugType)))
+			Add<DebugButtonArea>(Obj("DebugButtonArea" + type, typeof(GUITexture))).guiDebugType = type;
 
 		view.rotation = Quaternion.Euler(55f, 0f, 0f);
 		view.position = -view.forward * follow.distance;

@@ -13,7 +13,8 @@ public static partial class Scenes
 		ls.waveText = StoryText("WaveText", go.transform, false);
 		ls.waveText.transform.localScale = new Vector3(0.01f, 0.01f, 1f);
 		ls.visitShopText = StoryText("VisitShopText", go.transform, false);
-		ls.iconGo = Obj("IconGo", go.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+		ls.iconGo = Obj("IconGo", go.transform, typeof(MeshRenderer), typeof(TextMesh)).GetComponent<MeshRenderer>();
+		ls.iconGo.GetComponent<TextMesh>().text = "GO!";
 		ls.iconGo.gameObject.active = false;
 		ls.PoolKamikazeEnemiesParent = Pool("PoolKamikaze", go.transform, 8, typeof(SurvivalKamikaze), 13);
 		ls.PoolShootingEnemiesParent = Pool("PoolShooting", go.transform, 8, typeof(ShootingEnemy), 13);
@@ -77,6 +78,9 @@ public static partial class Scenes
 		GameObject house = Obj("SpawnHouse" + z, typeof(AudioSource), typeof(BoxCollider), typeof(SpawnHouse));
 		house.layer = 11;
 		house.transform.position = new Vector3(6f, 0f, z);
+		BoxCollider box = house.GetComponent<BoxCollider>();
+		box.center = new Vector3(0f, 1.5f, 0f);
+		box.size = new Vector3(4f, 3f, 4f);
 		SpawnHouse sh = house.GetComponent<SpawnHouse>();
 		sh.spawnPosition = new Vector3(0f, 0f, -3f);
 		sh.spawnDirection = Vector3.back;
@@ -104,18 +108,19 @@ public static partial class Scenes
 		StoryEnd se = go.GetComponent<StoryEnd>();
 		se.addNewScore = true;
 		se.nextButton = StoryButton("NextButton", new Vector3(0f, -2f, 10f), true);
-		se.MinigoreGuerrillaGroup = StoryHidden("MinigoreGuerrillaGroup");
-		se.StoryGroup = StoryHidden("StoryGroup");
+		se.MinigoreMercyGroup = Page("MinigoreMercyGroup", "Minigore Mercy", true);
+		se.MinigoreGuerrillaGroup = Page("MinigoreGuerrillaGroup", "Minigore Guerrilla", false);
+		se.StoryGroup = Page("StoryGroup", "Story", false);
 		se.BobBackground = StoryHidden("BobBackground");
 		se.MinigoreGuerrillaBackground = StoryHidden("MinigoreGuerrillaBackground");
-		se.johnGoreCharacterUnlockedText = StoryText("JohnGoreUnlockedText", null, false).gameObject;
+		se.johnGoreCharacterUnlockedText = Caption("JohnGoreUnlockedText", null, "John Gore unlocked!", false);
 		se.textMeshWaitingForServer = StoryText("WaitingForServerText", null, false);
 		se.mercenaryArcadeMode = StoryText("ModeText", null, false);
-		se.easyText = StoryHidden("EasyText");
+		se.easyText = Caption("EasyText", null, "Easy", false);
 		se.easyLeaderBoard = StoryText("EasyLeaderBoard", null, false);
-		se.hardText = StoryHidden("HardText");
+		se.hardText = Caption("HardText", null, "Hard", false);
 		se.hardLeaderBoard = StoryText("HardLeaderBoard", null, false);
-		se.newHighScoreText = StoryHidden("NewHighScoreText");
+		se.newHighScoreText = Caption("NewHighScoreText", null, "New High Score!", false);
 	}
 
 	public static void Scene_GameOver()
@@ -124,19 +129,37 @@ public static partial class Scenes
 		LevelThankYou ty = Add<LevelThankYou>(Obj("GameOver"));
 		ty.yesButton = StoryButton("YesButton", new Vector3(-2f, -2f, 10f), false);
 		ty.noButton = StoryButton("NoButton", new Vector3(2f, -2f, 10f), false);
-		ty.gameOverText = StoryText("GameOverText", null, true).gameObject;
-		ty.continueText = StoryText("ContinueText", null, false).gameObject;
+		Caption("YesText", ty.yesButton.transform, "Yes", false);
+		Caption("NoText", ty.noButton.transform, "No", false);
+		ty.gameOverText = Caption("GameOverText", null, "Game Over", true);
+		ty.continueText = Caption("ContinueText", null, "Continue?", false);
 		ty.LeaderBoardGroup = Obj("LeaderBoardGroup");
 		Transform group = ty.LeaderBoardGroup.transform;
 		LocalHighScore hs = Add<LocalHighScore>(Obj("LocalHighScore"));
 		hs.addNewScore = true;
 		hs.levelGameOverController = ty;
 		hs.mercenaryArcadeMode = StoryText("ModeText", group, false);
-		hs.easyText = StoryText("EasyText", group, false).gameObject;
+		hs.easyText = Caption("EasyText", group, "Easy", false);
 		hs.easyLeaderBoard = StoryText("EasyLeaderBoard", group, false);
-		hs.hardText = StoryText("HardText", group, false).gameObject;
+		hs.hardText = Caption("HardText", group, "Hard", false);
 		hs.hardLeaderBoard = StoryText("HardLeaderBoard", group, false);
-		hs.newHighScoreText = StoryText("NewHighScoreText", group, false).gameObject;
+		hs.newHighScoreText = Caption("NewHighScoreText", group, "New High Score!", false);
+	}
+
+	// Texts the art carries (captions, page titles), so that the Player shows them.
+	static GameObject Caption(string name, Transform parent, string text, bool active)
+	{
+		TextMesh t = StoryText(name, parent, active);
+		t.text = text;
+		return t.gameObject;
+	}
+
+	static GameObject Page(string name, string title, bool active)
+	{
+		GameObject page = Obj(name);
+		Caption(name + "Title", page.transform, title, true);
+		page.SetActiveRecursively(active);
+		return page;
 	}
 
 	static TextMesh StoryText(string name, Transform parent, bool active)

@@ -18,8 +18,13 @@ public class BaseDestructable : MonoBehaviour
 	
 	public float checkCloseToPlayerTime = 0.5f;
 	
-	protected LevelStatus levelStatus;
 	protected AttackerInfo attackerInfo;
+	
+	// Pool members that never got active have had no Awake, and still reach the level.
+	protected LevelStatus levelStatus
+	{
+		get { return Utils.LevelStatusSingleton; }
+	}
 	
 	/// <summary>
 	/// Handed out in the order LevelStatus first asks for them, which is the same on both devices.
@@ -41,7 +46,6 @@ public class BaseDestructable : MonoBehaviour
 	
 	protected void Initialize()
 	{
-		levelStatus = Utils.LevelStatusSingleton;
 		attackerInfo = new AttackerInfo(transform);
 	}
 	

@@ -1,0 +1,184 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// GamePlay with the prefs of a story level 1 in progress: play, pause menu, voice lines.
+public class PlayTests
+{
+	static Game Level(params (string, object)[] more)
+	{
+		var prefs = new (string, object)[] { ("PP_CurrentLevel", 1), ("PP_Character", 0), ("PP_WeaponA", 1),
+			("PP_CurrentWeapon", 1), ("PP_Lives", 3) };
+		return new Game(prefs.Concat(more).ToArray()).Start("GamePlay").Wait(2);
+	}
+
+	static MainController Main => (MainController)Object.FindObjectOfType(typeof(MainController));
+	static PlayerController Player => Main.PlayerOneController;
+
+	static string[] Voices() => Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>()
+		.Where(a => a.isPlaying && a.clip != null && a.clip.name.StartsWith("vfx_")).Select(a => a.clip.name).ToArray();
+
+	[Fact]
+	public void CharacterLoadsAndTheSticksMoveAndShoot()
+	{
+		using (var game = Level(("PP_WeaponA", 2), ("PP_WeaponB", 4)))
+		{
+			Assert.NotNull(Game.Find("Player_Bob"));
+			Assert.Contains("text LivesText: x3", game.Text);
+			float z = Player.transform.position.z;
+			game.Do("touch 0 began 67 78", "touch 0 moved 67 130").Wait(1).Do("touch 0 ended 67 130");
+			Assert.True(Player.transform.position.z > z + 2);
+
+			game.Do("touch 1 began 413 78", "touch 1 moved 460 78").Wait(1);
+			Assert.True(Player.Shooting);
+			Assert.True(Main.PlayerOneUI.OverheatSlotA.localScale.x > 0.05f);
+			game.Do("touch 1 ended 460 78").Wait(0.2f);
+			Assert.False(Player.Shooting);
+
+			game.Tap("WeaponSlotB");
+			Assert.Equal(2, Player.CurrentWeapon);
+		}
+	}
+
+	[Fact]
+	public void DroppedPowerUpIsPickedUpAndRaisesDamageForItsTime()
+	{
+		using (var game = Level())
+		{
+			BulletParticle bullets = Player.particleMachineGunEmitterL1.GetComponent<BulletParticle>();
+			float damage = bullets.hitPoints;
+			((LevelStatus)Object.FindObjectOfType(typeof(LevelStatus))).DropPowerUpAtPosition(
+				(int)AManager.PoolObjectType.PowerUpBoost, Player.transform.position, Vector3.forward, 0f);
+			game.Wait(0.5f);
+			Assert.Equal(1, Player.FoundPowerUps);
+			Assert.Equal(damage * Player.powerUpDamageMultiplier, bullets.hitPoints);
+			Assert.True(Game.Find("PowerUpDamage").active);
+			game.Wait(Player.powerUpDamageTime + 4f);
+			Assert.Equal(damage, bullets.hitPoints);
+			Assert.Null(Game.Find("PowerUpDamage"));
+		}
+	}
+
+	[Fact]
+	public void HitsLowerHealthUnlessArmourIsOn()
+	{
+		using (var game = Level())
+		{
+			Player.ApplyDamage(new AttackerInfo(Player.transform, 30f));
+			Assert.Equal(Player.MaxHealth - 30f, Player.Health);
+			Assert.Equal(Player.Health / Player.MaxHealth, Main.PlayerOneUI.HealthBar.localScale.x, 3);
+			Player.DefensePowerUp();
+			Player.ApplyDamage(new AttackerInfo(Player.transform, 30f));
+			Assert.Equal(Player.MaxHealth - 30f, Player.Health);
+		}
+	}
+
+	[Theory]
+	[InlineData(2, "GamePlay")]
+	[InlineData(0, "GameOver")]
+	public void DeathCostsALifeAndTheLastEndsTheGame(int lives, string scene)
+	{
+		using (var game = Level(("PP_Lives", lives)))
+		{
+			Player.ApplyDamage(new AttackerInfo(Player.transform, Player.Health));
+			game.Wait(3.5f);
+			Assert.Equal(scene, Application.loadedLevelName);
+			if (lives > 0)
+				Assert.Contains("text LivesText: x" + (lives - 1), game.Text);
+		}
+	}
+
+	[Fact]
+	public void PauseOptionsAreSavedAndReadBackByANewGamePlay()
+	{
+		using (var game = Level())
+		{
+			game.Tap("PauseButton");
+			Assert.Equal(0f, Time.timeScale);
+			game.Tap("OptionsButton", "MusicButton", "SfxButton", "ShowPadsButton", "FixedPadsButton", "AutoAimButton", "OptionsBackButton", "ResumeButton");
+			Assert.Equal(1f, Time.timeScale);
+			foreach (string key in new[] { "PP_MusicOn", "PP_SfxOn", "PP_ShowPads" })
+				Assert.Equal(0, Game.Int(key));
+			Assert.Equal(1, Game.Int("PP_FixedPads"));
+			Assert.Equal(1, Game.Int("PP_AutoAim"));
+
+			game.Start("GamePlay").Wait(1);
+			Assert.False(Utils.musicOn);
+			Assert.False(Utils.sfxOn);
+			Assert.False(Player.ShootStickMode);
+			Assert.Equal(Color.red, Main.musicButton.renderer.material.color);
+			Assert.Equal(Color.green, Main.fixedPadsButton.renderer.material.color);
+		}
+	}
+
+	[Fact]
+	public void RestartAndQuitAskFirst()
+	{
+		using (var game = Level())
+		{
+			game.Tap("PauseButton", "RestartButton");
+			Assert.Contains("restart?", game.Text);
+			game.Tap("NoConfirmButton");
+			Assert.True(Main.Paused);
+			game.Tap("QuitButton", "YesConfirmButton").Wait(0.5f);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void WonLevelShowsTheStatsAndATapGoesOnToTheMap()
+	{
+		using (var game = Level())
+		{
+			Main.StartWinLevelCoroutine();
+			game.Wait(3).Do("touch 0 began 240 160", "touch 0 ended 240 160").Wait(3);
+			Assert.Contains("text StatsTextLeft: damage / time / Power UPS / Health / Rank", game.Text);
+			Assert.Equal("GamePlay", Application.loadedLevelName);
+			game.Do("touch 0 began 240 160", "touch 0 ended 240 160").Wait(1);
+			Assert.Equal("LevelSelectMenu", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void QuitFromASurvivalGameSavesIt()
+	{
+		using (var game = new Game(("PPS_Survival_Mode", 1), ("PPS_Character", 0), ("PPS_WeaponA", 1)).Start("GamePlay").Wait(3))
+		{
+			game.Tap("PauseButton", "QuitButton", "YesConfirmButton").Wait(0.5f);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
+			Assert.True(PlayerPrefs.GetFloat("PPS_TimeLevel", 0f) > 2f);
+		}
+	}
+
+	[Fact]
+	public void VoiceToggleSaysATauntAndTheGateHoldsLinesBack()
+	{
+		using (var game = Level(("PP_VfxOn", 0)))
+		{
+			game.Tap("PauseButton", "OptionsButton", "VfxButton");
+			Assert.Single(Voices());
+			game.Tap("OptionsBackButton", "ResumeButton");
+			VoiceManager.instance.PlayRandomLaugh();
+			Assert.DoesNotContain(Voices(), v => v.Contains("laugh"));
+			game.Wait(4f);
+			VoiceManager.instance.PlayRandomLaugh();
+			VoiceManager.instance.PlayFixedAction(VfxFixedEvents.vfx_oh_yeah);
+			Assert.Equal(new[] { "vfx_oh_yeah" }, Voices());
+			game.Wait(9.5f);
+			VoiceManager.instance.PlayRandomLaugh();
+			Assert.StartsWith("vfx_laugh_", Assert.Single(Voices()));
+		}
+	}
+
+	[Theory]
+	[InlineData(0, true)]
+	[InlineData(1, false)]
+	public void OnlyTheFirstCharacterSpeaks(int character, bool speaks)
+	{
+		using (var game = Level(("PP_Character", character), ("PP_VfxOn", 1)))
+		{
+			VoiceManager.instance.PlayRandomTaunt();
+			Assert.Equal(speaks, Voices().Length == 1);
+		}
+	}
+}
