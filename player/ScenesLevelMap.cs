@@ -42,12 +42,13 @@ public static partial class Scenes
 		// Split screen copies two 64 x 64 heads into the atlas at (192, 0) and (192, 64).
 		menu.GuiAtlas = new Texture2D(256, 256);
 		MenuLoadingScreen(menu);
-		// Hidden until ShowLoadingScreen turns them on (the map never hides them itself).
-		menu.loadingScreen.SetActiveRecursively(false);
-		menu.LoadingText.gameObject.active = false;
-		foreach (Transform t in menu.tips)
-			t.gameObject.active = false;
+		menu.LoadingText.text = "Loading...";
 		MenuSaveMenu(menu, "saveGameOverwriteBlack", "emptySlotCampaign");
+		// Hidden until the map shows them (it never hides them at start).
+		foreach (Component c in new Component[] { menu.loadingScreen.transform, menu.LoadingText, menu.saveGameMenuGroup })
+			c.gameObject.SetActiveRecursively(false);
+		foreach (Transform t in menu.tips)
+			t.gameObject.SetActiveRecursively(false);
 		menu.weaponsShop_1P = WeaponsShopObject("1P", cam, false);
 		menu.weaponsShop_2P = WeaponsShopObject("2P", cam, false);
 	}

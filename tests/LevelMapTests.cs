@@ -23,6 +23,7 @@ public class LevelMapTests
 		using (var game = MapGame())
 		{
 			var menu = Menu;
+			Assert.False(menu.loadingScreen.active || menu.tips.Any(t => t.gameObject.active));
 			Assert.True(menu.levelBadges[0].active && !menu.levelBadgesA[0].active);
 			Assert.True(menu.levelBadgesA[1].active && !menu.levelBadges[1].active);
 			Assert.All(Enumerable.Range(2, 5), i => Assert.True(menu.levelBadgesLock[i].active));
@@ -64,7 +65,7 @@ public class LevelMapTests
 	{
 		using (var game = MapGame())
 		{
-			game.Tap("levelBadgesClickColliders0", "backButton").Wait(0.3f);
+			game.Tap("levelBadgesClickColliders0", "dummyBubbleDismissButton");
 			Assert.Equal("LevelSelectMenu", Application.loadedLevelName);
 			Assert.False(Menu.levelBubbleClickRect[0].gameObject.active);
 			game.Tap("backButton");

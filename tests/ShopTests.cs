@@ -6,7 +6,7 @@ using Xunit;
 public class ShopTests
 {
 	static Game ShopGame(int money, params (string, object)[] more) => new Game(new (string, object)[] {
-		("PP_Arcade", 1), ("PP_RankLevel1", 4), ("PP_GameInProgress", 1), ("PP_TotalScore", money), ("PP_WeaponA", 1), ("PPW_Weapon1", 1) }
+		("PP_Arcade", 1), ("PP_RankLevel1", 4), ("PP_GameInProgress", 1), ("PP_TotalScore", money), ("PP_WeaponA", 1), ("PP_WeaponB", 0), ("PP_WeaponC", 0), ("PPW_Weapon1", 1) }
 		.Concat(more).ToArray()).Start("LevelSelectMenu").Wait(1.6f).Tap("shopButton");
 
 	static WeaponsShop Shop => (WeaponsShop)Object.FindObjectOfType(typeof(WeaponsShop));
@@ -41,7 +41,7 @@ public class ShopTests
 		{
 			game.Tap("WeaponIconSlots7_1P", "WeaponBubbleBuy_1P");
 			Assert.True(LevelMapTests.Played("soundClickError"));
-			Assert.Equal(new[] { 2000, -999, -999 }, new[] { "PP_TotalScore", "PPW_Weapon4", "PP_WeaponB" }.Select(Game.Int));
+			Assert.Equal(new[] { 2000, -999, 0 }, new[] { "PP_TotalScore", "PPW_Weapon4", "PP_WeaponB" }.Select(Game.Int));
 		}
 	}
 

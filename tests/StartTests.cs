@@ -16,6 +16,9 @@ public class StartTests
 			Assert.True(Utils.isNexusOne);
 			Assert.False(Utils.multiTouchEnabled);
 			Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+			game.Tap("buttonSinglePlayer");
+			Assert.Null(Game.Find("MainMenuParent"));
+			Assert.NotNull(Game.Find("ArcadeMercenarySelectGroup"));
 		}
 	}
 

@@ -50,8 +50,10 @@ namespace UnityEngine
 				Step();
 		}
 
+		// A level asked for in a frame loads at the start of the next one, once that frame was shown.
 		public static void Step()
 		{
+			LoadPending();
 			s_InStep = true;
 			try
 			{
@@ -87,7 +89,6 @@ namespace UnityEngine
 			{
 				s_InStep = false;
 			}
-			LoadPending();
 		}
 
 		static void Call(MonoBehaviour[] list, Func<Messages.TypeMessages, Messages.Method> message)
