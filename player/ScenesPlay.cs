@@ -78,7 +78,8 @@ public static partial class Scenes
 		main.AttackStick = Hud("AttackStick", single.transform, 0.19f, -0.09f, 0.08f, typeof(MeshRenderer)).transform;
 		main.PauseButton = Hud("PauseButton", single.transform, 0.23f, 0.15f, 0.03f, typeof(MeshRenderer)).transform;
 		main.ReviveButton = Hud("ReviveButton", view, 0f, -0.05f, 0.05f, typeof(MeshRenderer)).transform;
-		main.ShopEnterButton = Hud("ShopEnterButton", single.transform, 0.15f, 0.15f, 0.03f, typeof(MeshRenderer));
+		// The shop is entered through the pause button's area, so its button shows over that one.
+		main.ShopEnterButton = Hud("ShopEnterButton", single.transform, 0.23f, 0.15f, 0.03f, typeof(MeshRenderer));
 		main.PlayerOneUI = PlayerHud("PlayerOneUI", single.transform, -0.1f, 0.12f, 0.143f);
 
 		// Split-screen HUD: each player's pads and slots on their half.
@@ -89,7 +90,7 @@ public static partial class Scenes
 		main.CO_RightControlPad = Hud("CO_RightControlPad", coop.transform, 0.19f, -0.09f, 0.14f, typeof(MeshRenderer)).transform;
 		main.CO_RightStick = Hud("CO_RightStick", coop.transform, 0.19f, -0.09f, 0.05f, typeof(MeshRenderer)).transform;
 		main.CO_PauseButton = Hud("CO_PauseButton", coop.transform, 0f, 0.15f, 0.03f, typeof(MeshRenderer)).transform;
-		main.CO_ShopEnterButton = Hud("CO_ShopEnterButton", coop.transform, 0f, 0.1f, 0.03f, typeof(MeshRenderer));
+		main.CO_ShopEnterButton = Hud("CO_ShopEnterButton", coop.transform, 0f, 0.15f, 0.03f, typeof(MeshRenderer));
 		main.CoOpPlayer1UI = PlayerHud("CoOpPlayer1UI", coop.transform, -0.25f, 0.065f, 0.143f);
 		main.PlayerTwoUI = PlayerHud("PlayerTwoUI", coop.transform, 0.12f, 0.065f, 0.143f);
 		main.ReviveBanner = Hidden(Obj("ReviveBanner", typeof(MeshRenderer), typeof(TriangleTarget))).GetComponent<TriangleTarget>();
@@ -222,11 +223,12 @@ public static partial class Scenes
 		main.buttonOkUnderstoodServerClosed = Hidden(HudButton("OkUnderstoodButton", view, 0f, -0.1f).gameObject).GetComponent<Collider>();
 		main.textDisconnectionMessage = Hidden(HudText("DisconnectionMessage", view, 0f, 0.05f).gameObject).GetComponent<TextMesh>();
 
-		// Shop prefabs, kept inactive as prefabs are; the shop is instantiated from them.
-		main.weaponsShopPrefab_1P = Hidden(Obj("WeaponsShop_1P", typeof(AudioSource), typeof(WeaponsShop))).GetComponent<WeaponsShop>();
-		main.weaponsShopPrefab_2P = Hidden(Obj("WeaponsShop_2P", typeof(AudioSource), typeof(WeaponsShop))).GetComponent<WeaponsShop>();
-		main.weaponsShopPosition_1P = Menu("WeaponsShopPosition_1P", view, 0f, 0f, 0.01f).transform;
-		main.weaponsShopPosition_2P = Menu("WeaponsShopPosition_2P", view, 0f, 0f, 0.01f).transform;
+		// Survival shop prefabs (inactive); the clone is placed on the camera, so its parts lie in
+		// front of the pause camera as they do in front of the map's camera.
+		main.weaponsShopPrefab_1P = WeaponsShopObject("1P", main.pauseCamera, true);
+		main.weaponsShopPrefab_2P = WeaponsShopObject("2P", main.pauseCamera, true);
+		main.weaponsShopPosition_1P = Obj("WeaponsShopPosition_1P", view).transform;
+		main.weaponsShopPosition_2P = Obj("WeaponsShopPosition_2P", view).transform;
 	}
 
 	public static void Scene_Player_Bob() { PlayerCharacter("Bob"); }

@@ -69,7 +69,7 @@ public class LanTests
 		{
 			try
 			{
-				game.Start("MainMenu").Wait(0.5f).Tap("buttonMultiPlayer", "buttonNewGame", "boundsArcade", "characterBob", "boundsEasy").Wait(2);
+				game.Start("MainMenu").Wait(0.5f).Tap("buttonMultiPlayer", "buttonNewGame", "boundsArcade", "boundsArcade", "characterBob", "boundsEasy").Wait(2);
 				Assert.Equal("LevelSelectMenu", Application.loadedLevelName);
 				Assert.True(Network.isServer);
 				Assert.Contains("text LevelNameText: Waiting For Client", game.Text);
