@@ -36,8 +36,9 @@ public class SurvivalTests
 			Assert.True(score > 50);
 			Assert.Contains("text ScoreText: " + score.ToString("000000"), game.Text);
 
+			game.Do("touch 1 ended 460 78");
 			Main.PlayerOneController.ApplyDamage(new AttackerInfo(Main.PlayerOneController.transform, 5000f));
-			game.Wait(3);
+			game.Wait(5);
 			Assert.Equal(new[] { 90000, score, 50, 40, 0 }, Table());
 			Assert.Contains($"1. 90000\n<. {score}\n3. 50\n4. 40\n5. 0", Main.statsSurvivalEndText.text);
 			Assert.Equal(0, Game.Int("PPS_SurvivalInProgress"));
@@ -71,6 +72,60 @@ public class SurvivalTests
 			Assert.Equal(new[] { 2, 1020 }, new[] { "PPS_CurrentWave", "PPS_Score" }.Select(Game.Int));
 			Assert.Contains("text ScoreText: $1020", game.Text);
 			Assert.Contains("text WaveText: Wave 2", game.Text);
+		}
+	}
+
+	[Fact]
+	public void LiveCapRisesToItsTotalThenDifficultyRamps()
+	{
+		using (var game = Run(0).Start("GamePlay"))
+		{
+			LevelStatus status = Status;
+			status.timeToIncreasingEnemiesMaxNumber = 5f;
+			status.timeToMaxEnemies = 10f;
+			status.timeIncreaseDifficultyLevel = 2f;
+			game.Wait(10);
+			Assert.InRange(AManager.enemiesMaxSpawnCurrent, 7, 9);
+			Assert.Equal(0f, AManager.difficultyLevel);
+			game.Wait(15);
+			Assert.Equal(status.spawnEnemiesMaxTotal, AManager.enemiesMaxSpawnCurrent);
+			Assert.InRange(AManager.difficultyLevel, 0.1f, 0.3f);
+		}
+	}
+
+	[Fact]
+	public void SurvivalCardResumesFromTheSavedKeys()
+	{
+		using (var game = Run(0, ("PPS_Score", 700), ("PPS_TimeLevel", 130f), ("PPS_SpawnEnemiesCurrent", 9), ("PPS_CurrentDifficulty", 0.1f)).Start())
+		{
+			game.Wait(1).Tap("buttonSinglePlayer", "buttonLoadGame", "autosaveSlotSurvivalRectangle").Wait(8);
+			Assert.Equal("GamePlay", Application.loadedLevelName);
+			Assert.Contains("text ScoreText: 000700", game.Text);
+			Assert.Equal(9, AManager.enemiesMaxSpawnCurrent);
+			Assert.Equal(0.1f, AManager.difficultyLevel);
+			// Past 60 s of play kamikazes join at once.
+			Assert.Contains(Enemies(), e => e.StartsWith("PoolKamikaze"));
+			Main.PlayerOneController.ApplyDamage(new AttackerInfo(Main.PlayerOneController.transform, 5000f));
+			game.Wait(5);
+			Assert.Contains("Survived for: 02:", Main.statsSurvivalEndText.text);
+		}
+	}
+
+	[Theory]
+	[InlineData(0, 1, "PP_HighScore_Survival", new[] { 5, 4, 3, 2, 1 }, "5. 1")]
+	[InlineData(0, 4, "PP_HighScore_Survival", new[] { 5, 4, 4, 3, 2 }, "<. 4")]
+	[InlineData(1, 4, "PP_HighScore_WaveAttack", new[] { 5, 4, 4, 3, 2 }, "<. $4")]
+	public void EndTableInsertsOnlyAScoreThatBeatsAnEntry(int wave, int score, string table, int[] expected, string line)
+	{
+		var saved = Enumerable.Range(0, 5).Select(i => (table + i, (object)(5 - i))).ToArray();
+		using (var game = Run(wave, saved.Append(("PPS_Score", score)).ToArray()).Start("GamePlay"))
+		{
+			game.Wait(2);
+			Main.PlayerOneController.ApplyDamage(new AttackerInfo(Main.PlayerOneController.transform, 5000f));
+			game.Wait(5);
+			Assert.Equal(expected, Enumerable.Range(0, 5).Select(i => Game.Int(table + i)));
+			Assert.Contains(line, Main.statsSurvivalEndText.text);
+			Assert.Equal(score != 1, Main.statsSurvivalEndText.text.Contains("new high score!"));
 		}
 	}
 }
