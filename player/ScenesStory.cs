@@ -86,6 +86,7 @@ public static partial class Scenes
 		sh.spawnDirection = Vector3.back;
 		sh.childObjectWithMaterial = Obj("HouseMesh" + z, house.transform, typeof(MeshRenderer)).transform;
 		sh.deadReplacement = Obj("HouseRuins" + z, house.transform);
+		sh.deadReplacement.transform.localPosition = Vector3.zero;
 		sh.deadReplacement.active = false;
 	}
 
