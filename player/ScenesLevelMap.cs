@@ -25,7 +25,7 @@ public static partial class Scenes
 		for (int i = 0; i < 8; i++)
 		{
 			Transform badge = Obj("levelBadgeGroup" + i, grid).transform;
-			menu.levelBadges[i] = Obj("levelBadges" + i, badge, typeof(MeshRenderer), typeof(Animation));
+			menu.levelBadges[i] = Obj("levelBadges" + i, badge, typeof(MeshRenderer), typeof(Animation), typeof(LevelBadge));
 			menu.levelBadgesA[i] = Obj("levelBadgesA" + i, badge, typeof(MeshRenderer), typeof(Animation));
 			menu.levelBadgesB[i] = Obj("levelBadgesB" + i, badge, typeof(MeshRenderer), typeof(Animation));
 			menu.levelBadgesC[i] = Obj("levelBadgesC" + i, badge, typeof(MeshRenderer), typeof(Animation));

@@ -136,8 +136,9 @@ public static partial class Scenes
 		LevelStatus levelStatus = LevelStatusObject().GetComponent<LevelStatus>();
 		levelStatus.cameraMain = follow;
 
-		// HUD GUI parts: the level clock, a resized texture, and the three debug areas.
+		// HUD GUI parts: the level clock, the clovers, a resized texture, and the three debug areas.
 		Obj("Timer", typeof(GUIText), typeof(Timer));
+		Obj("UIClovers", typeof(UIClovers));
 		Obj("GUITextureAutoResize", typeof(GUITexture), typeof(GUITextureAutoResize)).GetComponent<GUITexture>().pixelInset = new Rect(10f, 20f, 100f, 50f);
 		foreach (DebugButtonArea.GUIDebugType type in Enum.GetValues(typeof(DebugButtonArea.GUIDebugType)))
 			Add<DebugButtonArea>(Obj("DebugButtonArea" + type, typeof(GUITexture))).guiDebugType = type;

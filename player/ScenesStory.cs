@@ -18,8 +18,12 @@ public static partial class Scenes
 		ls.iconGo.gameObject.active = false;
 		ls.PoolKamikazeEnemiesParent = Pool("PoolKamikaze", go.transform, 8, typeof(SurvivalKamikaze), 13);
 		ls.PoolShootingEnemiesParent = Pool("PoolShooting", go.transform, 8, typeof(ShootingEnemy), 13);
-		ls.PoolBomberEnemiesParent = Obj("PoolBomber", go.transform).transform;
-		ls.PoolFlamerEnemiesParent = Obj("PoolFlamer", go.transform).transform;
+		ls.PoolBomberEnemiesParent = Pool("PoolBomber", go.transform, 4, typeof(ShootingEnemy), 13);
+		ls.PoolFlamerEnemiesParent = Pool("PoolFlamer", go.transform, 4, typeof(ShootingEnemy), 13);
+		foreach (ShootingEnemy e in ls.PoolBomberEnemiesParent.gameObject.GetComponentsInChildren(typeof(ShootingEnemy), true))
+			e.enemyType = SpawnEnemyType.EnemyBomber;
+		foreach (ShootingEnemy e in ls.PoolFlamerEnemiesParent.gameObject.GetComponentsInChildren(typeof(ShootingEnemy), true))
+			e.enemyType = SpawnEnemyType.EnemyFlamer;
 		ls.PoolBossParent = Pool("PoolBoss", go.transform, 3, typeof(BossJohnGore), 15);
 		for (int i = 0; i < ls.PoolBossParent.childCount; i++)
 		{

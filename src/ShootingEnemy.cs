@@ -12,7 +12,8 @@ public class ShootingEnemy : BaseEnemy
 	public AudioClip soundShoot;
 	public AudioClip soundExplode;
 	
-	protected SpawnEnemyType enemyType = SpawnEnemyType.EnemyShooting;
+	// Bombers and flamers are shooting enemies of their own pools.
+	public SpawnEnemyType enemyType = SpawnEnemyType.EnemyShooting;
 	
 	public override void Activate(int indexEnemyLevel)
 	{
