@@ -25,21 +25,17 @@ public class ArrowReact : MonoBehaviour
 		}
 		flightTime += Time.deltaTime;
 		
-		foreach (Collider hit in Physics.OverlapSphere(transform.position, hitRadius))
+		Collider hit = ProjectileHits.SolidAround(transform, hitRadius);
+		if (hit)
 		{
-			if (!hit.isTrigger && hit.gameObject.layer != 12 && hit.transform != transform)
+			if (ProjectileHits.IsTarget(hit))
 			{
-				int layer = hit.gameObject.layer;
-				if (layer == 11 || layer == 13 || layer == 15)
-				{
-					if (ai == null)
-						ai = new AttackerInfo(transform);
-					ai.Damage = explosionDamage;
-					hit.SendMessageUpwards("ApplyDamage", ai, SendMessageOptions.DontRequireReceiver);
-				}
-				flightTime = lifeTime;
-				break;
+				if (ai == null)
+					ai = new AttackerInfo(transform);
+				ai.Damage = explosionDamage;
+				hit.SendMessageUpwards("ApplyDamage", ai, SendMessageOptions.DontRequireReceiver);
 			}
+			flightTime = lifeTime;
 		}
 		
 		if (flightTime >= lifeTime)

@@ -59,8 +59,7 @@ public class BulletParticle : MonoBehaviour
 		{
 			if (!hit.collider.isTrigger && hit.collider.gameObject.layer != 12)
 			{
-				int layer = hit.collider.gameObject.layer;
-				if (layer == 11 || layer == 13 || layer == 15)
+				if (ProjectileHits.IsTarget(hit.collider))
 				{
 					ai.Damage = hitPoints;
 					hit.collider.SendMessageUpwards("ApplyDamage", ai, SendMessageOptions.DontRequireReceiver);

@@ -27,35 +27,15 @@ public class BulletReact : MonoBehaviour
 		}
 		flightTime += Time.deltaTime;
 		
-		if (flightTime > lifeTime || Touching(transform.position, hitRadius))
+		if (flightTime > lifeTime || ProjectileHits.SolidAround(transform, hitRadius))
 			Explode();
-	}
-	
-	bool Touching(Vector3 position, float radius)
-	{
-		foreach (Collider hit in Physics.OverlapSphere(position, radius))
-		{
-			if (!hit.isTrigger && hit.gameObject.layer != 12 && hit.transform != transform)
-				return true;
-		}
-		return false;
 	}
 	
 	void Explode()
 	{
 		if (ai == null)
 			ai = new AttackerInfo(transform);
-		Vector3 center = transform.position;
-		foreach (Collider hit in Physics.OverlapSphere(center, explosionRadius))
-		{
-			int layer = hit.gameObject.layer;
-			if (layer == 11 || layer == 13 || layer == 15)
-			{
-				float distance = Vector3.Distance(hit.ClosestPointOnBounds(center), center);
-				ai.Damage = explosionDamage * (1.0f - Mathf.Clamp01(distance / explosionRadius));
-				hit.SendMessageUpwards("ApplyDamage", ai, SendMessageOptions.DontRequireReceiver);
-			}
-		}
+		ProjectileHits.DamageAround(ai, transform.position, explosionRadius, explosionDamage, true, "ApplyDamage");
 		flying = false;
 		gameObject.SetActiveRecursively(false);
 	}

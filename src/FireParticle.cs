@@ -42,8 +42,7 @@ public class FireParticle : MonoBehaviour
 		Collider[] colliders = Physics.OverlapSphere(origin, range);
 		foreach (Collider hit in colliders)
 		{
-			int layer = hit.gameObject.layer;
-			if (layer == 11 || layer == 13 || layer == 15)
+			if (ProjectileHits.IsTarget(hit))
 			{
 				Vector3 toTarget = hit.ClosestPointOnBounds(origin) - origin;
 				if (toTarget.sqrMagnitude == 0 || Vector3.Dot(toTarget.normalized, transform.forward) > coneCosine)

@@ -40,37 +40,15 @@ public class GrenadeReact : MonoBehaviour
 		}
 		
 		Vector3 position = transform.position;
-		if (position.y <= 0 || timer > fuseTime || Touching(position))
+		if (position.y <= 0 || timer > fuseTime || ProjectileHits.SolidAround(transform, hitRadius))
 			Explode();
-	}
-	
-	bool Touching(Vector3 position)
-	{
-		foreach (Collider hit in Physics.OverlapSphere(position, hitRadius))
-		{
-			if (!hit.isTrigger && hit.gameObject.layer != 12 && hit.transform != transform)
-				return true;
-		}
-		return false;
 	}
 	
 	void DamageAround(string message, bool falloff)
 	{
 		if (ai == null)
 			ai = new AttackerInfo(transform);
-		Vector3 center = transform.position;
-		foreach (Collider hit in Physics.OverlapSphere(center, explosionRadius))
-		{
-			int layer = hit.gameObject.layer;
-			if (layer == 11 || layer == 13 || layer == 15)
-			{
-				float share = 1f;
-				if (falloff)
-					share -= Mathf.Clamp01(Vector3.Distance(hit.ClosestPointOnBounds(center), center) / explosionRadius);
-				ai.Damage = explosionDamage * share;
-				hit.SendMessageUpwards(message, ai, SendMessageOptions.DontRequireReceiver);
-			}
-		}
+		ProjectileHits.DamageAround(ai, transform.position, explosionRadius, explosionDamage, falloff, message);
 	}
 	
 	void Explode()
