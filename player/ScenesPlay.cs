@@ -131,6 +131,9 @@ public static partial class Scenes
 			boost.active = false;
 		}
 
+		// The 3D aim cursor, whose clips the aim lock and the chain gun play.
+		main.mouseCursor3D = Obj("MouseCursor3D", typeof(MeshRenderer), typeof(Animation)).transform;
+
 		PauseMenu(main, view);
 
 		LevelStatus levelStatus = LevelStatusObject().GetComponent<LevelStatus>();

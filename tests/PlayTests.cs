@@ -40,6 +40,18 @@ public class PlayTests
 		}
 	}
 
+	// Santa's chain gun spins up the 3D cursor for a second, then fires and heats slot A.
+	[Fact]
+	public void ChainGunSpinsUpThenFiresAndHeats()
+	{
+		using (var game = Level(("PP_Character", 6), ("PP_WeaponA", 3)))
+		{
+			game.Do("touch 1 began 413 78", "touch 1 moved 460 78").Wait(2);
+			Assert.DoesNotContain("error", game.Text);
+			Assert.True(Main.PlayerOneUI.OverheatSlotA.localScale.x > 0.05f);
+		}
+	}
+
 	[Fact]
 	public void DroppedPowerUpIsPickedUpAndRaisesDamageForItsTime()
 	{

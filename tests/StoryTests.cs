@@ -88,6 +88,18 @@ public class StoryTests
 		}
 	}
 
+	// Auto-aim turns the player toward the area's enemies; the wall still holds while the spawn house stands.
+	[Fact]
+	public void AreaWallHoldsATurnedPlayerUntilTheAreaIsCleared()
+	{
+		using (var game = Seeded(Run(("PP_CurrentRespawn", 1), ("PP_AutoAim", 1))).Start("GamePlay").Wait(3))
+		{
+			Stick(game, 0, 0f, 1f, 16f);
+			Assert.NotNull(Object.FindObjectOfType(typeof(SpawnHouse)));
+			Assert.InRange(Player.transform.position.z, 70f, 75f);
+		}
+	}
+
 	// The player clears both areas of the level (checkpoint at z 40) and walks out past the last wall.
 	[Theory]
 	[InlineData(1, "LevelSelectMenu")]

@@ -31,6 +31,8 @@ namespace UnityEngine
 			get
 			{
 				Vector3 c = LocalCenter, e = LocalSize * 0.5f;
+				// A CharacterController is an upright capsule: its box does not grow as it turns.
+				if (this is CharacterController) return new Bounds(transform.TransformPoint(c), Vector3.Scale(LocalSize, transform.lossyScale));
 				Bounds b = new Bounds(transform.TransformPoint(c - e), Vector3.zero);
 				for (int i = 1; i < 8; i++)
 					b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
