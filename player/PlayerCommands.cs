@@ -23,6 +23,10 @@ public class PlayerCommands : IDisposable
 	{
 		this.output = output;
 		Host.Output += Write;
+		// The game's install puts the voice bundle into the data folder; a blank one stands for it.
+		string bundle = Path.Combine(Application.persistentDataPath, BundleLoader.assetBundleNames[0] + ".assetbundle");
+		Directory.CreateDirectory(Application.persistentDataPath);
+		if (!File.Exists(bundle)) File.WriteAllBytes(bundle, new byte[0]);
 	}
 
 	public void Dispose()

@@ -11,6 +11,7 @@ public class BossJohnGore : ShootingEnemy
 	{
 		enemyType = SpawnEnemyType.EnemyBoss;
 		base.Activate(indexEnemyLevel);
+		VoiceManager.instance.PlayRandomBossTaunt();
 	}
 	
 	public void StartKickingPlayerHead()

@@ -814,7 +814,6 @@ public class MainController : MonoBehaviour
 		
 		yield return new WaitForSeconds(2f);			
 		
-		VoiceManager.instance.ClearNulls();
 		statsTextLeft.gameObject.active = true;
 		statsTextMiddle.gameObject.active = true;
 		statsTextRight.gameObject.active = true;
@@ -844,6 +843,7 @@ public class MainController : MonoBehaviour
 		{
 		VoiceManager.instance.PlayLevelClear();	
 		}
+		VoiceManager.instance.ClearNulls();
 		
 		AManager.instance.ScoreAdd(levelEndScorePoints, false);
 		

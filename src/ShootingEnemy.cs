@@ -100,6 +100,15 @@ public class ShootingEnemy : BaseEnemy
 		}
 		
 		AManager.instance.ScoreAdd(scorePoints, xForm.position, false, lastAggressor);
+		if (pRNG.value < 0.2f)
+		{
+			if (enemyType == SpawnEnemyType.EnemyShooting)
+				VoiceManager.instance.PlayRandomEnemyDied();
+			else if (enemyType == SpawnEnemyType.EnemyBomber)
+				VoiceManager.instance.PlayRandomBomberDied();
+			else if (enemyType == SpawnEnemyType.EnemyFlamer)
+				VoiceManager.instance.PlayRandomPyroDied();
+		}
 		if (pRNG.value < chanceToDropPowerUp && AManager.instance.SurvivalMode)
 			DropPowerUp(AManager.PoolObjectType.PowerUpBoost);
 		AManager.TotalKilledEnemies++;

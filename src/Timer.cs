@@ -24,9 +24,10 @@ public class Timer : MonoBehaviour {
 			return;
 		}
 		
-		float extraTime = EPP.GetFloat("PP_TimeLevel", 0f);
+		float extraTime = EPP.GetFloat(EPP.GetInt("PPS_Survival_Mode", 0) == 1 ? "PPS_TimeLevel" : "PP_TimeLevel", 0f);
 
-		startTime = Time.timeSinceLevelLoad + extraTime;
+		// Update adds Time.time, so the clock shows the time since the level loaded plus the saved time.
+		startTime = Time.timeSinceLevelLoad - Time.time + extraTime;
 
 		// A FadeSpeed of 0 would stop the fade and make the division in Fade fail, so it falls
 		// back to 1.

@@ -30,6 +30,16 @@ public class HudTests
 		}
 	}
 
+	// The clock counts the level's own time, not the menus', from the saved time of its mode.
+	[Theory]
+	[InlineData(0, "PP_TimeLevel")]
+	[InlineData(1, "PPS_TimeLevel")]
+	public void ClockOpensAtTheSavedTimeOfItsModeAfterTheMenus(int survival, string key)
+	{
+		using (var game = new Game(("PP_CurrentLevel", 1), ("PPS_Survival_Mode", survival), (key, 200f)).Start().Wait(5).Do("load GamePlay").Wait(0.1f))
+			Assert.Contains("text Timer: 03:20", game.Text);
+	}
+
 	[Fact]
 	public void ClockWithoutAGUITextSwitchesItselfOff()
 	{

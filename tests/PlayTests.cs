@@ -182,6 +182,35 @@ public class PlayTests
 		}
 	}
 
+	// The level-clear line is fetched with the voice bundle and played at a win by its 30% draw.
+	[Fact]
+	public void WonLevelSaysTheLevelClearLine()
+	{
+		using (var game = Level(("PP_VfxOn", 1)))
+		{
+			UnityEngine.Random.seed = 3;
+			Main.StartWinLevelCoroutine();
+			game.Wait(2.5f);
+			Assert.Equal(new[] { "vfx_did_i_just_save_the_day" }, Voices());
+		}
+	}
+
+	// A shooter's kill says an enemy-died line when its own draw is under 0.2 (seed 2 gives 0.03).
+	[Fact]
+	public void ShooterKillSaysAnEnemyDiedLine()
+	{
+		using (var game = Level(("PP_VfxOn", 1)))
+		{
+			LevelStatus status = (LevelStatus)Object.FindObjectOfType(typeof(LevelStatus));
+			ShootingEnemy shooter = status.SpawnEnemyAtPosition(new Vector3(0, 0, 10), SpawnEnemyType.EnemyShooting).GetComponent<ShootingEnemy>();
+			shooter.PersonalRandomNumber.seed = 2;
+			shooter.SendMessage("ApplyDamage", new AttackerInfo(Player.transform, 5000f));
+			game.Wait(0.1f);
+			Assert.Contains(Assert.Single(Voices()), new[] { "vfx_one_down_more_to_go", "vfx_i_love_those_moments", "vfx_im_starting_to_like_it",
+				"vfx_next_time_wear_your_helmet", "vfx_problemo_solved", "vfx_thats_right_play_dead", "vfx_that_was_cool", "vfx_thats_gonna_leave_a_mark" });
+		}
+	}
+
 	[Theory]
 	[InlineData(0, true)]
 	[InlineData(1, false)]

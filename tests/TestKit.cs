@@ -19,6 +19,8 @@ public sealed class Game : IDisposable
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Application.persistentDataPath);
 		Host.Reset();
+		// A new process: the voice bundle is loaded again.
+		BundleLoader.assetBundleVfx = null;
 		// Spawns and aim draw on Random: the same draws every run.
 		UnityEngine.Random.seed = 1;
 		foreach (var (key, value) in prefs)
