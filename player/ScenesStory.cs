@@ -58,9 +58,23 @@ public static partial class Scenes
 		RespawnPoint(points, 120f);
 		StorySpawnHouse(15f);
 		StorySpawnHouse(55f);
+		// Pickups along the path: slot B, slot C, a power-up, then slot A's upgrade.
+		PickUp(10f, PowerUp.WeaponUpgrade.RocketLauncher);
+		PickUp(20f, PowerUp.WeaponUpgrade.FlameThrower);
+		PickUp(30f, PowerUp.WeaponUpgrade.None).powerUpType = PlayerUI.PowerUpType.Bonus500;
+		PickUp(50f, PowerUp.WeaponUpgrade.MachineGun);
 		Add<LevelStart>(Obj("LevelStart")).respawnPointsParent = points;
 		if (n == 8)
 			Obj("FootballController", typeof(FootballManager));
+	}
+
+	static PowerUp PickUp(float z, PowerUp.WeaponUpgrade weaponUpgrade)
+	{
+		GameObject pickUp = Obj("PickUp" + z, typeof(MeshRenderer), typeof(PowerUp));
+		pickUp.transform.position = new Vector3(0f, 0f, z);
+		PowerUp powerUp = pickUp.GetComponent<PowerUp>();
+		powerUp.weaponUpgrade = weaponUpgrade;
+		return powerUp;
 	}
 
 	// Child 0 is the area's invisible wall (4.5 before the point), its children the enemy spawn points.

@@ -87,6 +87,8 @@ public class PlayerUI : MonoBehaviour
 	public void UpdateWeaponTexture(int slot, int weaponType)
 	{
 		slotWeaponTypes[slot] = weaponType;
+		// A slot that gets its first weapon in play (a pickup) shows from then on.
+		WeaponSlots[slot].gameObject.SetActiveRecursively(weaponType > 0);
 	}
 	
 	public void InitWeaponSlots()

@@ -3,16 +3,20 @@ using UnityEngine;
 /// <summary>
 /// A power-up: LevelStatus sends it "Bounce" when it drops; it slides to a stop, and the first
 /// player who comes within pickUpRadius gets it. Left lying for lifeTime, it goes back to its pool.
+/// One placed in a level lies until it is picked up; it may be a weapon upgrade instead.
 /// </summary>
 public class PowerUp : MonoBehaviour
 {
+	public enum WeaponUpgrade { None, MachineGun, RocketLauncher, FlameThrower }
+	
 	public PlayerUI.PowerUpType powerUpType;
+	public WeaponUpgrade weaponUpgrade;
 	public float pickUpRadius = 1f;
 	public float lifeTime = 10f;
 	public float friction = 3f;
 	
 	private Vector3 velocity;
-	private float timeLeft;
+	private float timeLeft = Mathf.Infinity;
 	
 	// Counted for the level's power-up stats ("found / total").
 	void Start()
@@ -49,13 +53,22 @@ public class PowerUp : MonoBehaviour
 	void PickUp(PlayerController player)
 	{
 		player.AddPowerUpStats();
-		switch (powerUpType) {
-			case PlayerUI.PowerUpType.Bonus500: player.Bonus500(); break;
-			case PlayerUI.PowerUpType.Bonus1000: player.Bonus1000(); break;
-			case PlayerUI.PowerUpType.Bonus2000: player.Bonus2000(); break;
-			case PlayerUI.PowerUpType.Damage: player.DamagePowerUp(); break;
-			case PlayerUI.PowerUpType.Speed: player.SpeedPowerUp(); break;
-			case PlayerUI.PowerUpType.Armor: player.DefensePowerUp(); break;
+		if (weaponUpgrade != WeaponUpgrade.None)
+			VoiceManager.instance.PlayFixedAction(VfxFixedEvents.vfx_i_got_a_gun, player.CharacterType);
+		switch (weaponUpgrade) {
+			case WeaponUpgrade.MachineGun: player.UpgradeMachineGun(); break;
+			case WeaponUpgrade.RocketLauncher: player.UpgradeRocketLauncher(); break;
+			case WeaponUpgrade.FlameThrower: player.UpgradeFlameThrower(); break;
+			default:
+				switch (powerUpType) {
+					case PlayerUI.PowerUpType.Bonus500: player.Bonus500(); break;
+					case PlayerUI.PowerUpType.Bonus1000: player.Bonus1000(); break;
+					case PlayerUI.PowerUpType.Bonus2000: player.Bonus2000(); break;
+					case PlayerUI.PowerUpType.Damage: player.DamagePowerUp(); break;
+					case PlayerUI.PowerUpType.Speed: player.SpeedPowerUp(); break;
+					case PlayerUI.PowerUpType.Armor: player.DefensePowerUp(); break;
+				}
+				break;
 		}
 		gameObject.SetActiveRecursively(false);
 	}

@@ -15,7 +15,7 @@ public class PlayTests
 	static MainController Main => (MainController)Object.FindObjectOfType(typeof(MainController));
 	static PlayerController Player => Main.PlayerOneController;
 
-	static string[] Voices() => Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>()
+	internal static string[] Voices() => Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>()
 		.Where(a => a.isPlaying && a.clip != null && a.clip.name.StartsWith("vfx_")).Select(a => a.clip.name).ToArray();
 
 	[Fact]

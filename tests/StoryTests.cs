@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -97,6 +98,37 @@ public class StoryTests
 			Stick(game, 0, 0f, 1f, 16f);
 			Assert.NotNull(Object.FindObjectOfType(typeof(SpawnHouse)));
 			Assert.InRange(Player.transform.position.z, 70f, 75f);
+		}
+	}
+
+	// Walking over the rocket launcher pickup (z 10) fills slot B, says so, and the slot fires it.
+	[Fact]
+	public void WeaponPickupFillsSlotBAndItFires()
+	{
+		using (var game = Seeded(Run(("PP_WeaponB", 0), ("PP_WeaponC", 0))).Start("GamePlay").Wait(3))
+		{
+			Stick(game, 0, 0f, 1f, 2.5f);
+			Assert.Equal(new[] { 1, 4, 0 }, new[] { Player.WeaponA, Player.WeaponB, Player.WeaponC });
+			Assert.Equal(new[] { "vfx_i_got_a_gun" }, PlayTests.Voices());
+			game.Tap("WeaponSlotB");
+			Assert.Equal(2, Player.CurrentWeapon);
+			game.Do("touch 1 began 413 78", "touch 1 moved 460 78").Wait(0.2f);
+			Assert.True(Player.Shooting);
+			Assert.Contains(Player.rocketPoolParentL1.Cast<Transform>(), rocket => rocket.gameObject.active);
+		}
+	}
+
+	// Two of the level's four pickups taken: the stats show 2/4 and half the power-up bonus.
+	[Fact]
+	public void WonLevelCountsThePickupsFoundOutOfThosePlaced()
+	{
+		using (var game = Seeded(NewRun).Start("GamePlay").Wait(3))
+		{
+			Stick(game, 0, 0f, 1f, 4f);
+			Main.StartWinLevelCoroutine();
+			game.Wait(8);
+			Assert.Contains("2/4", Main.statsTextMiddle.text);
+			Assert.Equal("50", Main.statsTextRight.text.Split('\n')[2]);
 		}
 	}
 
