@@ -26,13 +26,11 @@ namespace UnityEngine
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
 
-		public Bounds bounds
+		public virtual Bounds bounds
 		{
 			get
 			{
 				Vector3 c = LocalCenter, e = LocalSize * 0.5f;
-				// A CharacterController is an upright capsule: its box does not grow as it turns.
-				if (this is CharacterController) return new Bounds(transform.TransformPoint(c), Vector3.Scale(LocalSize, transform.lossyScale));
 				Bounds b = new Bounds(transform.TransformPoint(c - e), Vector3.zero);
 				for (int i = 1; i < 8; i++)
 					b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
@@ -122,6 +120,9 @@ namespace UnityEngine
 
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2f, Mathf.Max(height, radius * 2f), radius * 2f); } }
+
+		// An upright capsule: its box does not grow as it turns.
+		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(LocalSize, transform.lossyScale)); } }
 
 		// Moves axis by axis and stops at the first collider in the way.
 		public CollisionFlags Move(Vector3 motion)
