@@ -16,11 +16,12 @@ public class CreateServerScene : MonoBehaviour {
 	/// </summary>
 	public bool IsWifiAvailable {
 	get {
+	UdpClient u = null;
 	try
 	{
 
 	// A port already in use or a blocked broadcast throws here and yields false.
-	UdpClient u = new UdpClient(Convert.ToInt32(7233));
+	u = new UdpClient(Convert.ToInt32(7233));
 	u.EnableBroadcast = true;
 	Byte[] senddata = Encoding.Unicode.GetBytes("connection test");	
 	u.Send(senddata, senddata.Length, new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") ?? IPAddress.Broadcast.ToString()),7233));
@@ -29,6 +30,7 @@ public class CreateServerScene : MonoBehaviour {
 
 	}
 	catch (SocketException ex){ 
+		if (u != null) u.Close();
 		errorMessage = ex.Message;
 		// Restarting by name gives each new message a full three seconds; stopping by string works
 		// only because it was started by string.

@@ -1031,6 +1031,11 @@ public class LevelSelectMenu : MonoBehaviour {
         saveGameMenuGroup.gameObject.SetActiveRecursively(false);
         menuState = MenuState.LevelSelect;
         SwitchCameraCullingMask();
+        if (Utils.PlaystationPhone)
+        {
+            ColliderNode.SetCurrentNodeColliderTo(ref currentColliderNode, levelBadgesClickCollidersNode[0]);
+        }
+        escapeColliderNode = backButtonNode;
         saveGameOverwriteGroupSlot[1].gameObject.SetActiveRecursively(false);
         saveGameOverwriteGroupSlot[2].gameObject.SetActiveRecursively(false);
         saveGameOverwriteGroupSlot[3].gameObject.SetActiveRecursively(false);

@@ -534,6 +534,10 @@ public class MainController : MonoBehaviour
 			else // AutoAimMode
 			{
 				playerControllerOne.SetAutoAimMode(false);
+				if (splitScreen)
+				{
+					playerControllerTwo.SetAutoAimMode(false);
+				}
 				ShootStickMode = true;
 				autoAimButton.renderer.material.color = Color.red;
 				EPP.SetInt("PP_AutoAim", 0);
@@ -2135,8 +2139,8 @@ public class MainController : MonoBehaviour
 			inputDeviceP1 = InputDevice.Keys;
 		}
 		
-		// splitScreen and survivalMode must be read before InitUIControlsBounds. That method swaps
-		// in the co-op UI and picks which UI elements to show.
+		// splitScreen, survivalMode and footballField must be read before InitUIControlsBounds.
+		// That method swaps in the co-op UI and picks which UI elements to show.
 		splitScreen = (EPP.GetInt("PP_Split_Screen", DebugSplitScreenMode) == 1);
 		
 		if (!mainCamera)
@@ -2156,6 +2160,8 @@ public class MainController : MonoBehaviour
 			levelTimeOnLoad = EPP.GetFloat("PP_TimeLevel", 0f);
 		}
 
+		currentLevel = EPP.GetInt("PP_CurrentLevel", 1);
+		footballField = (currentLevel == 8);
 		InitUIControlsBounds();
 		
 		keepScore = (EPP.GetInt("PP_KeepScore", 0) == 1);
@@ -2177,8 +2183,6 @@ public class MainController : MonoBehaviour
 		{
 			shootStickMode = false;
 		}
-		currentLevel = EPP.GetInt("PP_CurrentLevel", 1);
-		footballField = (currentLevel == 8);
 		
 		// Captured after InitUIControlsBounds has moved the sticks back onto their pads. These are
 		// the rest positions the sticks return to.
@@ -4004,7 +4008,7 @@ public class MainController : MonoBehaviour
 					weaponsShop.transform.localScale = weaponsShopPosition_1P.transform.localScale;
 				}
 				
-				weaponsShop.transform.localScale = weaponsShopPosition_1P.localScale;
+				weaponsShop.transform.localScale = (splitScreen ? weaponsShopPosition_2P : weaponsShopPosition_1P).localScale;
 				Destroy(weaponsShopPosition_1P.gameObject);
 				Destroy(weaponsShopPosition_2P.gameObject);
 			}

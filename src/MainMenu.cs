@@ -1792,7 +1792,12 @@ public class MainMenu : MonoBehaviour
 		serverCreatedGameMode = serverGameMode;
 		serverInitialized = false;
 		Network.InitializeSecurity();
-		Network.InitializeServer(32, listenPort, useNat: false);
+		if (Network.InitializeServer(32, listenPort, useNat: false) != NetworkConnectionError.NoError)
+		{
+			// No OnServerInitialized comes for a server that could not start (its port taken), so
+			// the menu is loaded again instead of waiting for it.
+			Utils.LoadApplicationLevel(Application.loadedLevelName);
+		}
 	}
 
 	private IEnumerator BA_Survival_Back()
@@ -2188,7 +2193,7 @@ public class MainMenu : MonoBehaviour
 						StartCoroutine(LoadLevel(LevelToLoad.LevelSelectMenu));
 					}
 				}
-				else
+				else if (boundsEasy == hitCollider)
 				{
 					Utils.PlaySoundClip(base.audio, soundSlide);
 					EPP.SetInt("PP_Difficulty", 0);

@@ -2602,7 +2602,7 @@ public class PlayerController : MonoBehaviour {
 								playChainsawCut = false;
 							}
 							
-							ai.Damage = chainSawDamageL2;
+							ai.Damage = (currentWeaponType == 15 ? chainSawDamageL1 : chainSawDamageL2) * hitMultiplier;
 							hit.SendMessageUpwards ("ApplyDamage", ai, SendMessageOptions.DontRequireReceiver);
 						} else {
 							PlayLoopingSound(soundChainsawIdle);
@@ -2681,7 +2681,7 @@ public class PlayerController : MonoBehaviour {
 					
 					
 					Physics.IgnoreCollision (currentProjectileObject.collider, xForm.collider);
-					Physics.IgnoreCollision (currentProjectileObject.collider, xForm.collider);
+					Physics.IgnoreCollision (currentProjectileObject2.collider, xForm.collider);
 					Physics.IgnoreCollision (currentProjectileObject2.collider, currentProjectileObject.collider);
 					
 					currentProjectileObject.transform.position = xForm.TransformPoint (grenadeLauncherOffset);
@@ -2845,7 +2845,7 @@ public class PlayerController : MonoBehaviour {
 				if (!isRemote) playerUI.UpdateWeaponTextureAtlas();
 			}
 		} else if (weaponB == 5) { // maxed out rocket launcher
-			if (weaponA==3 && weaponC==9 && !AManager.instance.SurvivalMode) {
+			if (weaponA==21 && weaponC==9 && !AManager.instance.SurvivalMode) {
 				Utils.PostAchievement(Utils.Achievement.FullArsenal);
 			}
 			if (shooting) {
@@ -2896,7 +2896,7 @@ public class PlayerController : MonoBehaviour {
 				if (!isRemote) playerUI.UpdateWeaponTextureAtlas();
 			}
 		} else if (weaponC == 8) {
-			if (weaponA==3 && weaponB==6 && !AManager.instance.SurvivalMode) {
+			if (weaponA==21 && weaponB==6 && !AManager.instance.SurvivalMode) {
 				Utils.PostAchievement(Utils.Achievement.FullArsenal);
 			}
 			if (shooting) {
@@ -3490,6 +3490,7 @@ public class PlayerController : MonoBehaviour {
 					float distanceRatio = 1 - distancePenaltyRatio + (heading.sqrMagnitude/(baseballBatCheckRadius*baseballBatCheckRadius));
 					if (distanceRatio < closestDistance) {
 						closestDistance = distanceRatio;
+						enemyMeleeDirection = heading;
 						found = true;
 					} 
 				}
@@ -3563,7 +3564,7 @@ public class PlayerController : MonoBehaviour {
 					break;
 				}
 				if (hitTarget) {
-					ai.Damage = baseballDamageL1 * hitMultiplier;
+					ai.Damage = (currentWeaponType == 11 ? baseballDamageL2 : baseballDamageL1) * hitMultiplier;
 					hit.SendMessage("ApplyDamage", ai, SendMessageOptions.DontRequireReceiver );
 				}	
 			}

@@ -264,7 +264,9 @@ public class SpawnHouse : BaseDestructable
 		AManager.instance.ScoreAdd(scorePoints, xForm.position, true, lastAggressor);
 		
 		levelStatus.RemoveKeyEnemy(gameObject);
-		levelStatus.AddKilledDamageReceiver();
+		// Only a house with a dead replacement was counted as a damage receiver in Awake.
+		if(deadReplacement)
+			levelStatus.AddKilledDamageReceiver();
 		
 		// explosion effect
 		Transform explosionEffect = AManager.instance.GetPoolObject(AManager.PoolObjectType.ExplosionSmoke);

@@ -24,6 +24,7 @@ public class SplashScreen : MonoBehaviour
                 Utils.multiTouchEnabled = false;      //Skip second touch of Desire and DROID2. Bug: FL-8524, FL-8527, FL-8360
             else
                 Utils.multiTouchEnabled = true;
+            buildInfo.Dispose();
         }
         else
             Utils.multiTouchEnabled = true; //we don't know so we create a default value

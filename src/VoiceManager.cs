@@ -194,10 +194,19 @@ public class VoiceManager : MonoBehaviour
 	
 	private void LoadVfxFromAssetBundle()
 	{
-		// assetBundleVfx is static and outlives this component. If an earlier instance already
-		// loaded it, no load runs here and this instance's area and level clear clips stay null.
+		// assetBundleVfx is static and outlives this component: an earlier instance may have
+		// loaded it already, and then no load runs here.
 		if(BundleLoader.BundleAlreadyDownloaded(0) && BundleLoader.assetBundleVfx == null)
 			this.StartCoroutine("LoadLocalBundle","file://" + Application.persistentDataPath + "/" + BundleLoader.assetBundleNames[0] + ".assetbundle");
+		
+		// These clips come from Resources, not from the bundle, so every instance fetches them
+		// whatever becomes of the bundle. With loadLevelClearSounds false they stay null.
+		if(this.loadLevelClearSounds)
+		{
+
+			this.soundVfx_levelClear = this.LoadAudioClip("vfx_did_i_just_save_the_day");
+			this.soundVfx_areaClear = this.LoadAudioClip("vfx_clear");
+		}
 	}
 	
 	private IEnumerator LoadLocalBundle(string fPath)
@@ -205,20 +214,9 @@ public class VoiceManager : MonoBehaviour
 		WWW www = new WWW(fPath);
 		yield return www;
 		
-		// On a load error nothing is assigned, so PlayAreaClear and PlayLevelClear do nothing for
-		// the life of this instance.
 		if (www.error == null)
 		{
 			BundleLoader.assetBundleVfx = www.assetBundle;
-		
-			// These clips come from Resources, not from the bundle; they are only fetched once the
-			// bundle load succeeds. With loadLevelClearSounds false they stay null.
-			if(this.loadLevelClearSounds)
-			{
-
-				this.soundVfx_levelClear = this.LoadAudioClip("vfx_did_i_just_save_the_day");
-				this.soundVfx_areaClear = this.LoadAudioClip("vfx_clear");
-			}
 		}
 	}
 	

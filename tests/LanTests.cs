@@ -79,6 +79,20 @@ public class LanTests
 		}
 	}
 
+	// With the listen port taken the server cannot start: the menu is loaded again, not left waiting.
+	[Fact]
+	public void HostWhosePortIsTakenGoesBackToTheMenu()
+	{
+		using (var game = new Game())
+		using (new UdpClient(25000))
+		{
+			game.Start("MainMenu").Wait(0.5f).Tap("buttonMultiPlayer", "buttonNewGame", "boundsArcade", "boundsArcade", "characterBob", "boundsEasy").Wait(2);
+			Assert.False(Network.isServer);
+			Assert.Equal(2, game.Text.Split("scene MainMenu").Length - 1);
+			Assert.Null(Game.Find("loadingScreen"));
+		}
+	}
+
 	[Fact]
 	public void JoinListsAnnouncedHostConnectsAndTimesOut()
 	{

@@ -74,7 +74,7 @@ public class LevelMapTests
 	}
 
 	[Fact]
-	public void SaveToEmptySlotThenOverwriteAsksYesNo()
+	public void SaveToEmptySlotThenOverwriteAsksYesNoAndEscapeLeavesTheMap()
 	{
 		using (var game = MapGame(("PP_GameInProgress", 1), ("PP_CurrentLevel", 2)))
 		{
@@ -90,6 +90,9 @@ public class LevelMapTests
 			Assert.Equal(5000, Game.Int("PP_TotalScore2"));
 			game.Tap("saveSlotRectangle2", "saveGameOverwriteYesSlot2");
 			Assert.Equal(9000, Game.Int("PP_TotalScore2"));
+			// Back on the map, Escape is the map's back button again.
+			game.Do("key Escape").Wait(0.5f);
+			Assert.Equal("MainMenu", Application.loadedLevelName);
 		}
 	}
 

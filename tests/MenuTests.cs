@@ -57,7 +57,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void ModeMenuIgnoresATapOnEmptySpaceAndNeedsTwoTapsPerMode()
+	public void ModeAndDifficultyMenusIgnoreATapOnEmptySpaceAndModesNeedTwoTaps()
 	{
 		using (var game = Boot())
 		{
@@ -69,6 +69,11 @@ public class MenuTests
 			Assert.True(Active("BubbleArcadeInfo"));
 			Assert.False(Active("CharacterSelectGroup"));
 			Assert.Equal(-999, Game.Int("PP_Arcade"));
+			// Nor does the difficulty menu take a tap on empty space for Easy.
+			game.Tap("boundsArcade", "characterBob");
+			TapEmpty(game);
+			Assert.True(Active("DifficultySelectMenuGroup"));
+			Assert.Equal(-999, Game.Int("PP_Difficulty"));
 		}
 	}
 

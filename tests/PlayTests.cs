@@ -52,6 +52,55 @@ public class PlayTests
 		}
 	}
 
+	// A target that keeps the first damage it takes.
+	public class Target : MonoBehaviour
+	{
+		public float damage;
+		void ApplyDamage(AttackerInfo ai) { if (damage == 0) damage = ai.Damage; }
+	}
+
+	static Target PlaceTarget(Vector3 offset, int layer = 11)
+	{
+		GameObject target = new GameObject("Target", typeof(BoxCollider), typeof(Target));
+		target.layer = layer;
+		target.transform.position = Player.transform.position + offset;
+		return target.GetComponent<Target>();
+	}
+
+	// Melee hits deal the weapon level's damage times the target layer's multiplier.
+	[Theory]
+	[InlineData(11, 11, 70f * 3f)]
+	[InlineData(15, 13, 10f * 1f)]
+	public void MeleeWeaponsHitWithTheirLevelsDamage(int weapon, int layer, float damage)
+	{
+		using (var game = Level(("PP_WeaponA", weapon)))
+		{
+			Target target = PlaceTarget(Player.transform.forward + Vector3.up, layer);
+			Vector3 pad = Camera.main.WorldToScreenPoint(Main.RightControlPad.position);
+			Vector3 aim = Camera.main.WorldToScreenPoint(target.transform.position) - pad;
+			game.Do($"touch 1 began {pad.x} {pad.y}", $"touch 1 moved {pad.x + aim.x / 10} {pad.y + aim.y / 10}").Wait(1.5f);
+			Assert.Equal(damage, target.damage);
+		}
+	}
+
+	// Walking with the bat swinging, each swing turns the player toward the enemy ahead-left.
+	[Fact]
+	public void BatSwingLungesTowardTheEnemyItFound()
+	{
+		using (var game = Level(("PP_WeaponA", 11)))
+		{
+			PlaceTarget(new Vector3(-2f, 0f, 2f));
+			game.Do("touch 0 began 67 78", "touch 0 moved 67 130", "touch 1 began 413 78", "touch 1 moved 413 130");
+			float left = 0;
+			for (int i = 0; i < 20; i++)
+			{
+				game.Player.Frame();
+				left = Mathf.Min(left, Player.transform.forward.x);
+			}
+			Assert.True(left < -0.1f, left.ToString());
+		}
+	}
+
 	[Fact]
 	public void DroppedPowerUpIsPickedUpAndRaisesDamageForItsTime()
 	{
@@ -182,12 +231,14 @@ public class PlayTests
 		}
 	}
 
-	// The level-clear line is fetched with the voice bundle and played at a win by its 30% draw.
+	// The level-clear line is played at a win by its 30% draw, in a later level too, whose voice
+	// manager finds the bundle loaded already.
 	[Fact]
 	public void WonLevelSaysTheLevelClearLine()
 	{
 		using (var game = Level(("PP_VfxOn", 1)))
 		{
+			game.Do("load GamePlay").Wait(2);
 			UnityEngine.Random.seed = 3;
 			Main.StartWinLevelCoroutine();
 			game.Wait(2.5f);

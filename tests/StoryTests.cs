@@ -89,6 +89,24 @@ public class StoryTests
 		}
 	}
 
+	// A house with no ruins is not a damage receiver: its fall counts as no kill.
+	[Fact]
+	public void HouseWithoutRuinsIsNotCountedAsKilled()
+	{
+		using (var game = Seeded(NewRun).Start("GamePlay").Wait(3))
+		{
+			int total = AManager.instance.TotalDamageReceivers;
+			GameObject house = new GameObject("BareHouse");
+			house.AddComponent<AudioSource>();
+			house.AddComponent<SpawnHouse>();
+			house.transform.position = new Vector3(-6f, 0f, 30f);
+			game.Wait(0.1f);
+			house.SendMessage("ApplyDamage", new AttackerInfo(Player.transform, 5000f));
+			Assert.Equal(total, AManager.instance.TotalDamageReceivers);
+			Assert.Equal(0, AManager.instance.KilledDamageReceivers);
+		}
+	}
+
 	// Auto-aim turns the player toward the area's enemies; the wall still holds while the spawn house stands.
 	[Fact]
 	public void AreaWallHoldsATurnedPlayerUntilTheAreaIsCleared()

@@ -126,6 +126,8 @@ namespace UnityEngine
 	{
 		internal static NetworkPeerType s_PeerType;
 		internal static int s_Index, s_Port, s_LastViewID;
+		// The server's listen port, held while it runs, as Unity's networking holds it.
+		static UdpClient s_Socket;
 		internal static string s_Guid = System.Guid.NewGuid().ToString("N").Substring(0, 20);
 		static string s_Address;
 
@@ -168,6 +170,8 @@ namespace UnityEngine
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
+			try { s_Socket = new UdpClient(listenPort); }
+			catch (SocketException) { return NetworkConnectionError.CreateSocketOrThreadFailure; }
 			maxConnections = connections;
 			s_Port = listenPort;
 			s_Index = 0;
@@ -190,6 +194,7 @@ namespace UnityEngine
 			bool connected = s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client;
 			s_PeerType = NetworkPeerType.Disconnected;
 			s_Port = 0;
+			CloseSocket();
 			if (connected)
 				Messages.SendToAll("OnDisconnectedFromServer", new object[] { NetworkDisconnection.Disconnected });
 		}
@@ -216,8 +221,15 @@ namespace UnityEngine
 
 		public static void DestroyPlayerObjects(NetworkPlayer playerToDestroy) { }
 
+		static void CloseSocket()
+		{
+			if (s_Socket != null) s_Socket.Close();
+			s_Socket = null;
+		}
+
 		internal static void Reset()
 		{
+			CloseSocket();
 			s_PeerType = NetworkPeerType.Disconnected;
 			s_Index = s_Port = 0;
 			maxConnections = 32;
