@@ -83,8 +83,8 @@ public class CreateServerScene : MonoBehaviour {
         {
             Network.Disconnect();
             // Up to 32 clients on port 5559, without NAT punchthrough.
-            Network.InitializeServer(32, 5559, false);
-            errorMessage = "server created";
+            NetworkConnectionError error = Network.InitializeServer(32, 5559, false);
+            errorMessage = error == NetworkConnectionError.NoError ? "server created" : error.ToString();
             StopCoroutine("ResetErrorMessage");
             StartCoroutine("ResetErrorMessage");
         }

@@ -196,14 +196,18 @@ public class LanTests
 	}
 
 	[Fact]
-	public void WifiCheckShowsTheErrorWhenItsPortIsTaken()
+	public void WifiCheckAndCreateServerShowTheErrorWhenTheirPortsAreTaken()
 	{
 		using (var game = new Game().Start("NetworkTest"))
 		using (new UdpClient(7233))
+		using (new UdpClient(5559))
 		{
 			Touch(game, CheckWifi);
 			Assert.Contains("gui Not available", game.Text);
 			Assert.Contains("gui Address already in use", game.Text);
+			Touch(game, CreateServer);
+			Assert.Contains("gui CreateSocketOrThreadFailure", game.Text);
+			Assert.False(Network.isServer);
 		}
 	}
 }

@@ -89,6 +89,17 @@ public class StoryTests
 		}
 	}
 
+	// Resumed at the last respawn point, with none ahead of it, the level still starts.
+	[Fact]
+	public void ResumeAtTheLastRespawnPointStartsTheLevel()
+	{
+		using (var game = Seeded(Run(("PP_CurrentRespawn", 3))).Start("GamePlay").Wait(3))
+		{
+			Assert.DoesNotContain("Exception", game.Text);
+			Assert.Contains("next respawn point not found", game.Text);
+		}
+	}
+
 	// A house with no ruins is not a damage receiver: its fall counts as no kill.
 	[Fact]
 	public void HouseWithoutRuinsIsNotCountedAsKilled()
