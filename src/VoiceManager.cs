@@ -32,6 +32,7 @@ public class VoiceManager : MonoBehaviour
 	private bool vfxPlaying = false;		
 	private bool vfxPlayingFixed = false;		
 	private bool vfxQueued = false;		
+	private int vfxTimersRunning = 0;
 	
 	private AudioClip soundVfx_fixedEvent = null;	
 	private AudioClip soundVfx_areaClear = null;		
@@ -627,11 +628,12 @@ public class VoiceManager : MonoBehaviour
 	/// Shared gate for all lines. vfxPlayingFixed clears after playSoundLength and vfxPlaying after
 	/// playSoundLength plus playSoundInterval when useIntervalBetweenSounds is true. With 4 and 5
 	/// that blocks random lines for 9 seconds after a taunt, but only 4 seconds after a fixed or
-	/// death line. Every running timer writes the same two flags, so whichever timer ends first
-	/// clears them.
+	/// death line. Every running timer writes the same two flags; vfxPlaying clears only when the
+	/// last running timer ends.
 	/// </summary>
 	private IEnumerator StartVfxPlayTimer(bool useIntervalBetweenSounds)
 	{
+		this.vfxTimersRunning++;
 		this.vfxPlaying = true;
 		
 		this.vfxPlayingFixed = true;
@@ -645,6 +647,8 @@ public class VoiceManager : MonoBehaviour
 			yield return new WaitForSeconds(this.playSoundInterval);
 		}
 		
-		this.vfxPlaying = false;
+		// A line started during this interval keeps random lines blocked until its own timer ends.
+		if(--this.vfxTimersRunning == 0)
+			this.vfxPlaying = false;
 	}
 }
