@@ -1035,7 +1035,7 @@ public class LevelSelectMenu : MonoBehaviour {
         {
             ColliderNode.SetCurrentNodeColliderTo(ref currentColliderNode, levelBadgesClickCollidersNode[0]);
         }
-        escapeColliderNode = backButtonNode;
+        escapeColliderNode = clickingBubble ? dummyBubbleNode : backButtonNode;
         saveGameOverwriteGroupSlot[1].gameObject.SetActiveRecursively(false);
         saveGameOverwriteGroupSlot[2].gameObject.SetActiveRecursively(false);
         saveGameOverwriteGroupSlot[3].gameObject.SetActiveRecursively(false);
@@ -1262,7 +1262,7 @@ public class LevelSelectMenu : MonoBehaviour {
                                     {
                                         ColliderNode.SetCurrentNodeColliderTo(ref currentColliderNode, levelBadgesClickCollidersNode[0]);
                                     }
-                                    escapeColliderNode = backButtonNode;
+                                    escapeColliderNode = clickingBubble ? dummyBubbleNode : backButtonNode;
                                     saveGameOverwriteBlack.gameObject.SetActiveRecursively(false);
                                     StartCoroutine(BackButtonActiveDelay());
                                 }

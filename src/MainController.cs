@@ -3142,7 +3142,7 @@ public class MainController : MonoBehaviour
 								attackButton_P1_TouchId = touch.fingerId;
 							}
 						}
-					} else if (playerControllerTwo.IsControllable) {
+					} else if (rightHalfScreenBounds.Contains(touchPosition) && playerControllerTwo.IsControllable) {
 						if (playerControllerTwo.WeaponA > 0 && weaponABounds_P2.Contains(touchPosition)) {
 							if (playerControllerTwo.CurrentWeapon != 1) {
 								playerControllerTwo.SwitchWeapon(1);

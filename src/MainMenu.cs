@@ -2585,6 +2585,8 @@ public class MainMenu : MonoBehaviour
 			yield return StartCoroutine(PlayButtonClickedAnimation(buttonConnectToIpAddress));
 			if (Utils.IsValidIP(manualConnectionServerIP))
 			{
+				serverConnectedTo = null;
+				serverRequestedDisconnection = false;
 				Network.Connect(manualConnectionServerIP, listenPort);
 				StartCoroutine(WaitUntilClientReceivesServerPlayerType());
 			}
@@ -2650,6 +2652,8 @@ public class MainMenu : MonoBehaviour
 				{
 					StartCoroutine(ShowFireWallText());
 				}
+				// Tapping a listed host stopped the search: the lobby searches again.
+				lanBroadcastService.StartSearchBroadCasting(delegateJoinServer);
 				yield return StartCoroutine(DisplayNetworkRelatedMessageFor(3f, "Server connection timed out", inWiFiLobby: true));
 			}
 			waitingUntilClientReceivesServerPlayerType = false;

@@ -448,6 +448,8 @@ public class PlayerController : MonoBehaviour {
 				case 10:
 				case 11:
 					attackCombo = true;
+					// Set for the bat too, so that releasing the stick calls StopShooting.
+					shooting = true;
 					if (!meleeAttacking) {
 						StartCoroutine(BaseballBatAttack());
 					}
@@ -1028,6 +1030,8 @@ public class PlayerController : MonoBehaviour {
 		// the order were reversed, the restored weapon below would be thrown away. Clearing it
 		// first also ends the CheckReviveRadius loop.
 		crawling = false;
+		// Lowered here too, so that the next fall raises it again.
+		SetRevivePossible(false);
 		
 		if (networkView != null) {
 			networkView.RPC("ReviveFromCrawlingRPC", Utils.OtherNetworkPlayer); 
@@ -3331,6 +3335,9 @@ public class PlayerController : MonoBehaviour {
 			Utils.PlaySoundClip(audioSourceOne, soundDie);
 		}
 		WeaponStopShooting();
+		// The partner that was already crawling dies with the other; only the one who fell last
+		// pays the score out and restarts.
+		if (crawling) yield break;
 		yield return new WaitForSeconds(3);
 		MainController mainController = (MainController) GameObject.FindWithTag("MainController").GetComponent(typeof(MainController));
 		if (!mainController) {

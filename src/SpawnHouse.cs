@@ -174,9 +174,9 @@ public class SpawnHouse : BaseDestructable
 			{
 				for (i = 0; i < spawnedEnemiesNumberMax; i++)
 				{
-					// A slot is free once its enemy has been destroyed, so at most
-					// spawnedEnemiesNumberMax spawned enemies are alive at once.
-					if(spawnedEnemies[i] == null)
+					// A slot is free once its enemy has been destroyed or gone back to its pool,
+					// so at most spawnedEnemiesNumberMax spawned enemies are alive at once.
+					if(spawnedEnemies[i] == null || !spawnedEnemies[i].gameObject.active)
 					{
 						// Counted before the spawn result is checked, so a failed spawn still uses
 						// up one of the total allowed spawns.
@@ -264,6 +264,7 @@ public class SpawnHouse : BaseDestructable
 		AManager.instance.ScoreAdd(scorePoints, xForm.position, true, lastAggressor);
 		
 		levelStatus.RemoveKeyEnemy(gameObject);
+		AManager.instance.enemyList.Remove(xForm);
 		// Only a house with a dead replacement was counted as a damage receiver in Awake.
 		if(deadReplacement)
 			levelStatus.AddKilledDamageReceiver();

@@ -94,7 +94,7 @@ public class LanTests
 	}
 
 	[Fact]
-	public void JoinListsAnnouncedHostConnectsAndTimesOut()
+	public void JoinListsAnnouncedHostConnectsTimesOutAndSearchesAgain()
 	{
 		using (var game = new Game())
 		{
@@ -114,6 +114,10 @@ public class LanTests
 				game.Wait(4);
 				Assert.Contains("Server connection timed out", game.Text);
 				Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
+				// The lobby searches again: the host's next announcement is read.
+				Announce(port, "Renamed" + Host(14));
+				game.Wait(0.2f);
+				Assert.Equal("RenamedTestHost", ((TextMesh)slot.Find("TextHeader").GetComponent(typeof(TextMesh))).text);
 			}
 			finally { StopServices(); }
 		}

@@ -96,6 +96,20 @@ public class LevelMapTests
 		}
 	}
 
+	// Saved with a level's bubble open, Escape dismisses the bubble and stays on the map.
+	[Fact]
+	public void EscapeAfterSavingDismissesAnOpenBubble()
+	{
+		using (var game = MapGame(("PP_GameInProgress", 1)))
+		{
+			game.Tap("levelBadgesClickColliders0", "saveButton", "saveSlotRectangle2");
+			Assert.True(Menu.levelBubbleClickRect[0].gameObject.active);
+			game.Do("key Escape").Wait(1);
+			Assert.Equal("LevelSelectMenu", Application.loadedLevelName);
+			Assert.False(Menu.levelBubbleClickRect[0].gameObject.active);
+		}
+	}
+
 	[Fact]
 	public void AutosaveCardsCannotBeOverwritten()
 	{

@@ -52,11 +52,12 @@ public class PlayTests
 		}
 	}
 
-	// A target that keeps the first damage it takes.
+	// A target that keeps the first damage it takes, and counts the hits.
 	public class Target : MonoBehaviour
 	{
 		public float damage;
-		void ApplyDamage(AttackerInfo ai) { if (damage == 0) damage = ai.Damage; }
+		public int hits;
+		void ApplyDamage(AttackerInfo ai) { if (hits++ == 0) damage = ai.Damage; }
 	}
 
 	static Target PlaceTarget(Vector3 offset, int layer = 11)
@@ -80,6 +81,11 @@ public class PlayTests
 			Vector3 aim = Camera.main.WorldToScreenPoint(target.transform.position) - pad;
 			game.Do($"touch 1 began {pad.x} {pad.y}", $"touch 1 moved {pad.x + aim.x / 10} {pad.y + aim.y / 10}").Wait(1.5f);
 			Assert.Equal(damage, target.damage);
+			// Letting go of the stick ends the attack.
+			game.Do($"touch 1 ended {pad.x} {pad.y}").Wait(0.5f);
+			int hits = target.hits;
+			game.Wait(1);
+			Assert.Equal(hits, target.hits);
 		}
 	}
 
@@ -98,6 +104,46 @@ public class PlayTests
 				left = Mathf.Min(left, Player.transform.forward.x);
 			}
 			Assert.True(left < -0.1f, left.ToString());
+		}
+	}
+
+	// Co-op on one device: a downed player beside the partner can be revived, again after a second
+	// fall; when both are down the score is paid out once.
+	[Fact]
+	public void CoOpReviveComesBackEachFallAndBothDownPayOnce()
+	{
+		using (var game = Level(("PP_Split_Screen", 1), ("PP_COOP", 1), ("PP_Arcade", 1), ("PP_Character_P2", 1)))
+		{
+			PlayerController one = Main.PlayerOneController, two = Main.PlayerTwoController;
+			two.transform.position = one.transform.position + Vector3.right;
+			one.SendMessage("ApplyDamage", new AttackerInfo(two.transform, 100000f));
+			game.Wait(1);
+			Assert.True(Main.RevivePossible);
+			// As MainController's revive button does.
+			Main.RevivePossible = false;
+			one.ReviveFromCrawling();
+			game.Wait(4);
+			one.SendMessage("ApplyDamage", new AttackerInfo(two.transform, 100000f));
+			game.Wait(1);
+			Assert.True(one.Crawling && Main.RevivePossible);
+
+			AManager.instance.ScoreAdd(100, false);
+			two.SendMessage("ApplyDamage", new AttackerInfo(one.transform, 100000f));
+			game.Wait(5);
+			Assert.Equal(100, Game.Int("PP_TotalMoneyEarned"));
+		}
+	}
+
+	// Split screen: a finger on player one's half never steers player two, even while player one is down.
+	[Fact]
+	public void SplitScreenLeftHalfNeverSteersPlayerTwo()
+	{
+		using (var game = Level(("PP_Split_Screen", 1), ("PP_COOP", 1), ("PP_Character_P2", 1)))
+		{
+			Main.PlayerOneController.IsControllable = false;
+			Vector3 two = Main.PlayerTwoController.transform.position;
+			game.Do("touch 0 began 67 78", "touch 0 moved 67 130").Wait(1);
+			Assert.Equal(two, Main.PlayerTwoController.transform.position);
 		}
 	}
 

@@ -82,6 +82,9 @@ public class StoryTests
 			Assert.True(Player.health > 550f && AManager.instance.Score >= 10);
 			Stick(game, 1, () => new Vector3(6, 0, 15), 4f);
 			Assert.Null(Object.FindObjectOfType(typeof(SpawnHouse)));
+			// The ruins are no target for auto-aim.
+			TargetList targets = AManager.instance.enemyList;
+			Assert.DoesNotContain("SpawnHouse15", Enumerable.Range(0, targets.Count).Select(i => targets[i].name));
 			Assert.True(AManager.instance.Score >= 10 + 25);
 			Assert.True(GameObject.Find("HouseRuins15").active);
 			Assert.Null(GameObject.Find("InvisibleWall40"));
@@ -97,6 +100,22 @@ public class StoryTests
 		{
 			Assert.DoesNotContain("Exception", game.Text);
 			Assert.Contains("next respawn point not found", game.Text);
+		}
+	}
+
+	// A house's slot is free again once its enemy is killed (back in its pool): it spawns more than its two at once.
+	[Fact]
+	public void SpawnHouseSpawnsAgainOnceItsEnemiesAreKilled()
+	{
+		using (var game = Seeded(NewRun).Start("GamePlay").Wait(3))
+		{
+			for (int i = 0; i < 40; i++)
+			{
+				foreach (BaseEnemy enemy in Object.FindObjectsOfType(typeof(BaseEnemy)))
+					enemy.SendMessage("ApplyDamage", new AttackerInfo(Player.transform, 5000f));
+				game.Wait(0.5f);
+			}
+			Assert.True(AManager.instance.ExtraSpawnedDamageReceivers > 2, AManager.instance.ExtraSpawnedDamageReceivers.ToString());
 		}
 	}
 
@@ -170,6 +189,9 @@ public class StoryTests
 		using (var game = Seeded(Run(("PP_CurrentLevel", level))).Start("GamePlay").Wait(3))
 		{
 			Stick(game, 1, 6f, 15f, 4f);
+			// A finger put down while the player is knocked down is not taken as the stick.
+			while (!Player.IsControllable)
+				game.Wait(0.1f);
 			Stick(game, 0, 0f, 1f, 18f);
 			Assert.Equal(1, Game.Int("PP_CurrentRespawn"));
 			Stick(game, 1, () => new Vector3(6, 0, 55), 4f);
