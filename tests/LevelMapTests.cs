@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 6 and 7: the level map (badges, bubbles, starting and resuming levels) and saving to a slot.
+// The level map (badges, bubbles, starting and resuming levels) and saving to a slot.
 public class LevelMapTests
 {
 	// Mercenary, level 1 open, level 2 won with A, the rest locked.

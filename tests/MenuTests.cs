@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The main menu (jobs 2-5, 21), driven from Splash by taps as the Player does.
+// The main menu, driven from Splash by taps as the Player does.
 public class MenuTests
 {
 	static Game Boot(params (string, object)[] prefs)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 8: the weapon shop of the Mercenary level map.
+// The weapon shop of the Mercenary level map.
 public class ShopTests
 {
 	static Game ShopGame(int money, params (string, object)[] more) => new Game(new (string, object)[] {

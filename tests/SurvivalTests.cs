@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12 and 13: GamePlay in survival with the prefs the main menu's survival path writes.
+// GamePlay in survival with the prefs the main menu's survival path writes.
 public class SurvivalTests
 {
 	static (string, object)[] NewRun(int wave) => new (string, object)[] {
