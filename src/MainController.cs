@@ -847,7 +847,7 @@ public class MainController : MonoBehaviour
 		{
 		VoiceManager.instance.PlayLevelClear();	
 		}
-		VoiceManager.instance.ClearNulls();
+		VoiceManager.instance.ClearClips();
 		
 		AManager.instance.ScoreAdd(levelEndScorePoints, false);
 		
@@ -904,7 +904,7 @@ public class MainController : MonoBehaviour
 		// Share of the four bonuses against their nominal maxima. The time bonus can reach twice
 		// its nominal maximum, so this value can pass 1. With every pool at 100: 100 + 150 + 75 +
 		// 50 = 375 of 400 = 0.9375, which is above 0.9, so rank A with two extra lives.
-		float percentStats = (float)(bonusDamage + bonusTime + bonusPowerUps + bonusHealth) / (float)(statsDamageBonusPoints + statsFullHealthBonusPoints + statsPowerUpsBonusPoints + statsTimeBonusPoints);
+		float percentStats = (float)(bonusDamage + bonusTime + bonusPowerUps + bonusHealth) / (statsDamageBonusPoints + statsFullHealthBonusPoints + statsPowerUpsBonusPoints + statsTimeBonusPoints);
 		// The comparisons are strict. Exactly statsRankAPercent ranks B, and exactly
 		// statsRankBPercent ranks C.
 		if (percentStats > statsRankAPercent)
@@ -1303,7 +1303,7 @@ public class MainController : MonoBehaviour
 		}
 		
 		statsSurvivalEndText.text = string.Empty;
-		string dollarText = "$";
+		string dollarText;
 		if (arcadeMode)
 		{
 			dollarText = string.Empty;
@@ -1320,7 +1320,7 @@ public class MainController : MonoBehaviour
 		statsSurvivalEndText.gameObject.active = true;
 		statsSurvivalEndText.text += "Survived for: ";
 		
-		VoiceManager.instance.ClearNulls();
+		VoiceManager.instance.ClearClips();
 		if (!skipStats)
 		{
 			yield return new WaitForSeconds(0.1f);
@@ -2402,10 +2402,10 @@ public class MainController : MonoBehaviour
 		}
 	}
 	
-	private void SetLeftStickActive(bool aBool)
+	private void SetLeftStickActive(bool active)
 	{
-		LeftStick.gameObject.active = aBool;
-		LeftControlPad.gameObject.active = aBool;
+		LeftStick.gameObject.active = active;
+		LeftControlPad.gameObject.active = active;
 	}
 	
 	public void HideWeaponsShop(bool forcedExit) {
@@ -2573,7 +2573,7 @@ public class MainController : MonoBehaviour
 	/// Opens or closes the confirm dialog. No is the escape choice, and pauseBob is hidden while
 	/// the dialog shows.
 	/// </summary>
-	private void ActivateConfirmMenu(bool aBool, string aMessage) {
+	private void ActivateConfirmMenu(bool open, string aMessage) {
 		if (Utils.PlaystationPhone)
 		{
 			ColliderNode.SetCurrentNodeColliderTo(ref currentColliderNode, buttonYesConfirmNode);
@@ -2581,9 +2581,9 @@ public class MainController : MonoBehaviour
 		escapeColliderNode = buttonNoConfirmNode;
 		
 		
-		buttonNoConfirm.transform.parent.gameObject.SetActiveRecursively(aBool);
+		buttonNoConfirm.transform.parent.gameObject.SetActiveRecursively(open);
 		textMeshConfirmMessage.text = aMessage;
-		pauseBob.active = !aBool;
+		pauseBob.active = !open;
 	}
 	
 	private void CustomLoadLevel(string levelToLoad) {
@@ -3759,9 +3759,9 @@ public class MainController : MonoBehaviour
 										leftStickCenter = initialLeftStickCenter;
 										
 										MoveLeftStickOnScreen();
-										// 25 is 5 pixels squared, a dead zone around the stick
-										// centre.
-										if ((touchPosition - leftStickCenter).sqrMagnitude > 25) {
+										// The squared 5-pixel tolerance is a dead zone around the
+										// stick centre.
+										if ((touchPosition - leftStickCenter).sqrMagnitude > stickCenterToleranceInPixels * stickCenterToleranceInPixels) {
 											playerControllerOne.MovementDirection = lDiff;
 										} else {
 											playerControllerOne.MovementDirection = Vector2.zero;
@@ -3793,7 +3793,7 @@ public class MainController : MonoBehaviour
 											rightStickCenter = initialRightStickCenter;
 											
 											MoveRightStickOnScreen();
-											if ((touchPosition - rightStickCenter).sqrMagnitude > 25) {
+											if ((touchPosition - rightStickCenter).sqrMagnitude > stickCenterToleranceInPixels * stickCenterToleranceInPixels) {
 												playerControllerOne.LookingDirection = rDiff;
 											} else {
 												playerControllerOne.LookingDirection = Vector2.zero;
@@ -3846,7 +3846,7 @@ public class MainController : MonoBehaviour
 							// Once the player is moving, any offset keeps steering, even inside
 							// the dead zone. The dead zone applies only from rest.
 							if (playerControllerOne.MovementDirection != Vector2.zero || 
-								(touchPosition - leftStickCenter).sqrMagnitude > 25) {
+								(touchPosition - leftStickCenter).sqrMagnitude > stickCenterToleranceInPixels * stickCenterToleranceInPixels) {
 								playerControllerOne.MovementDirection = lDiff;
 							} else {
 								playerControllerOne.MovementDirection = Vector2.zero;
@@ -3861,7 +3861,7 @@ public class MainController : MonoBehaviour
 								// && binds before ||. The hold-time clause applies only to
 								// floating pads, while the 5-pixel offset counts for both kinds.
 								if (!fixedPads && heldDownRightFingerLongEnough || 
-									(touchPosition - rightStickCenter).sqrMagnitude > 25) {
+									(touchPosition - rightStickCenter).sqrMagnitude > stickCenterToleranceInPixels * stickCenterToleranceInPixels) {
 									playerControllerOne.LookingDirection = rDiff;
 								} else {
 									playerControllerOne.LookingDirection = Vector2.zero;

@@ -197,8 +197,8 @@ public class VoiceManager : MonoBehaviour
 	{
 		// assetBundleVfx is static and outlives this component: an earlier instance may have
 		// loaded it already, and then no load runs here.
-		if(BundleLoader.BundleAlreadyDownloaded(0) && BundleLoader.assetBundleVfx == null)
-			this.StartCoroutine("LoadLocalBundle","file://" + Application.persistentDataPath + "/" + BundleLoader.assetBundleNames[0] + ".assetbundle");
+		if(BundleLoader.BundleAlreadyDownloaded((int)BundleLoader.Bundle.Vfx) && BundleLoader.assetBundleVfx == null)
+			this.StartCoroutine("LoadLocalBundle","file://" + Application.persistentDataPath + "/" + BundleLoader.assetBundleNames[(int)BundleLoader.Bundle.Vfx] + ".assetbundle");
 		
 		// These clips come from Resources, not from the bundle, so every instance fetches them
 		// whatever becomes of the bundle. With loadLevelClearSounds false they stay null.
@@ -586,7 +586,7 @@ public class VoiceManager : MonoBehaviour
 	/// This also drops the area and level clear clips, and they are reloaded only from Start, so
 	/// those two lines stay silent afterwards.
 	/// </summary>
-	public void ClearNulls()
+	public void ClearClips()
 	{
 		this.soundVfx_areaClear = null;
 		this.soundVfx_randomTaunt = null;
