@@ -723,10 +723,10 @@ public class PlayerController : MonoBehaviour {
 		}
 	}
 
-	public void SetAutoAimMode(bool shootStickModeParam)
+	public void SetAutoAimMode(bool autoAimOn)
 	{
 		if (Utils.IsNetworkGame && networkView != null && !isRemote) {
-			if (shootStickModeParam)
+			if (autoAimOn)
 			{
 				networkView.RPC("SetAutoAimModeRPC", Utils.OtherNetworkPlayer, 1);
 			}
@@ -735,16 +735,16 @@ public class PlayerController : MonoBehaviour {
 				networkView.RPC("SetAutoAimModeRPC", Utils.OtherNetworkPlayer, 0);
 			}
 		}
-		SetAutoAimModeSimple(shootStickModeParam);
+		SetAutoAimModeSimple(autoAimOn);
 	}
 	
 	/// <summary>
 	/// Sent as an int because Unity's legacy RPC parameters do not include bool: 1 means true,
 	/// anything else false.
 	/// </summary>
-	[RPC] public void SetAutoAimModeRPC(int shootStickModeParam) {
+	[RPC] public void SetAutoAimModeRPC(int autoAimOn) {
 		if (isRemote) {
-			if (shootStickModeParam==1) {
+			if (autoAimOn==1) {
 				SetAutoAimModeSimple(true);
 			}
 			else {
@@ -757,9 +757,9 @@ public class PlayerController : MonoBehaviour {
 	/// A true argument turns auto-aim on, which turns stick mode off. False returns to stick mode
 	/// and drops any lock.
 	/// </summary>
-	public void SetAutoAimModeSimple(bool shootStickModeParam)
+	public void SetAutoAimModeSimple(bool autoAimOn)
 	{
-		if (shootStickModeParam)
+		if (autoAimOn)
 		{
 			ShootStickMode = false;
 			targetLocked = false;
@@ -3008,11 +3008,11 @@ public class PlayerController : MonoBehaviour {
 		}
 	}
 
-	void PlayMoveAnimationsShootingTarget(Vector3 lVect, Vector3 rVect) {
+	void PlayMoveAnimationsShootingTarget(Vector3 moveDirection, Vector3 aimDirection) {
 		// The aim direction is compared with the move direction. A dot product above 0.5 (within
 		// 60°) runs forward, below -0.5 runs backward, and in between the sign of the cross
 		// product picks left or right strafe.
-		if (Vector3.Dot(lVect.normalized, rVect.normalized) > 0.5f) {
+		if (Vector3.Dot(moveDirection.normalized, aimDirection.normalized) > 0.5f) {
 			// MG and FT animations
 			switch (currentWeaponType) {
 			case 1: case 2: // MG
@@ -3046,7 +3046,7 @@ public class PlayerController : MonoBehaviour {
 				anim.CrossFade("run_fwd_MG");
 				break;
 			}
-		} else if (Vector3.Dot(lVect.normalized, rVect.normalized) < -0.5f) {
+		} else if (Vector3.Dot(moveDirection.normalized, aimDirection.normalized) < -0.5f) {
 			// MG and FT animations
 			switch (currentWeaponType) {
 			case 1: case 2: // MG
@@ -3078,7 +3078,7 @@ public class PlayerController : MonoBehaviour {
 				anim.CrossFade("run_bck_MG");
 				break;
 			}
-		} else if (Vector3.Cross(lVect, rVect).y > 0) {
+		} else if (Vector3.Cross(moveDirection, aimDirection).y > 0) {
 			switch (currentWeaponType) {
 			case 1: case 2: // MG
 				anim.CrossFade("strafe_L_MG");
@@ -3480,13 +3480,13 @@ public class PlayerController : MonoBehaviour {
 	bool FindClosestMeleeTarget() {
 		Vector3 heading = xForm.forward;
 		bool found = false;
-		float closestDistance = 100;
+		float bestScore = 100;
 		Collider[] colliders = Physics.OverlapSphere(xForm.position, baseballBatCheckRadius);
 		foreach (Collider hit in colliders) {
 			if (hit.gameObject.layer==11) {
 				heading = hit.transform.position - xForm.position;
-				float distancePenaltyRatio = Vector3.Dot(moveVector.normalized, heading.normalized);
-				if (distancePenaltyRatio > 0.2f) {
+				float alignment = Vector3.Dot(moveVector.normalized, heading.normalized);
+				if (alignment > 0.2f) {
 					// Lower is better. The score is 1 minus the dot product between the move
 					// direction and the enemy direction, plus the squared distance as a fraction
 					// of the radius squared. With radius 8 (64 squared), an enemy straight ahead
@@ -3494,9 +3494,9 @@ public class PlayerController : MonoBehaviour {
 					// 0.5 + 4/64 ≈ 0.56. Enemies at dot 0.2 or less are ignored. When standing
 					// still, moveVector normalizes to zero, so nothing is found and there is no
 					// lunge.
-					float distanceRatio = 1 - distancePenaltyRatio + (heading.sqrMagnitude/(baseballBatCheckRadius*baseballBatCheckRadius));
-					if (distanceRatio < closestDistance) {
-						closestDistance = distanceRatio;
+					float score = 1 - alignment + (heading.sqrMagnitude/(baseballBatCheckRadius*baseballBatCheckRadius));
+					if (score < bestScore) {
+						bestScore = score;
 						enemyMeleeDirection = heading;
 						found = true;
 					} 
@@ -3525,8 +3525,8 @@ public class PlayerController : MonoBehaviour {
 				attackAnimationLeft = true;
 			}
 			
-			// Lunge time per swing is 0.1333 / 1.5 ≈ 0.089 s. The wait before the next swing at
-			// 3332 is 0.3333 / 1.5 ≈ 0.222 s, so a swing comes about every 0.31 s.
+			// Lunge time per swing is 0.1333 / 1.5 ≈ 0.089 s. The wait before the next swing
+			// is 0.3333 / 1.5 ≈ 0.222 s, so a swing comes about every 0.31 s.
 			float timer = 0.1333f/speedBaseballBatAnim;
 			
 			if (ShootStickMode) {
