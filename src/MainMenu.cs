@@ -508,20 +508,20 @@ public class MainMenu : MonoBehaviour
 
 	private bool serverRequestedDisconnection;
 
-	private void OnJoinedServer(string serverIP, string message)
+	private void OnServerFound(string serverIP, string message)
 	{
-		bool flag = false;
+		bool hostAlreadyListed = false;
 		for (int i = 0; i < hostInfoMessagesReceived.Count; i++)
 		{
 			if (hostInfoMessagesReceived[i].serverIP.Equals(serverIP))
 			{
-				flag = true;
+				hostAlreadyListed = true;
 				hostInfoMessagesReceived[i].serverInfo = message;
 				ProcessHostData(hostInfoMessagesReceived[i], message);
 				hostInfoMessagesReceived[i].messageReceivedTime = DateTime.Now;
 			}
 		}
-		if (!flag)
+		if (!hostAlreadyListed)
 		{
 			HostInfo hostInfo = new HostInfo();
 			hostInfo.messageReceivedTime = DateTime.Now;
@@ -542,12 +542,12 @@ public class MainMenu : MonoBehaviour
 		DifficultyEasyGradientMesh.enabled = false;
 	}
 
-	private void FocusHardDifficulty(Collider easyCollider)
+	private void FocusHardDifficulty(Collider hardCollider)
 	{
 		DifficultyHardGradientMesh.enabled = true;
 	}
 
-	private void UnfocusHardDifficulty(Collider easyCollider)
+	private void UnfocusHardDifficulty(Collider hardCollider)
 	{
 		DifficultyHardGradientMesh.enabled = false;
 	}
@@ -640,7 +640,7 @@ public class MainMenu : MonoBehaviour
 		Network.SetSendingEnabled(0, true);
 		Network.maxConnections = 2;
 		CacheReferencesWifiLocal();
-		delegateJoinServer = OnJoinedServer;
+		delegateJoinServer = OnServerFound;
 		hostInfoMessagesReceived = new List<HostInfo>();
 		StartCoroutine(GetInfoAboutWifiFromSiteAndConstantlyCheckForWifi());
 		Utils.SetScreenOrientation(inUpdate: false);
@@ -831,23 +831,23 @@ public class MainMenu : MonoBehaviour
 	private void SetIPFieldBounds()
 	{
 		Vector3 position = textFieldIPBoundaries.transform.position;
-		Vector2 vector = mainMenuCamera.WorldToScreenPoint(position);
+		Vector2 screenPoint = mainMenuCamera.WorldToScreenPoint(position);
 		position.y += textFieldIPBoundaries.size.y;
-		Vector2 vector2 = mainMenuCamera.WorldToScreenPoint(position);
-		int height = (int)Mathf.Abs(vector2.y - vector.y);
-		vector = mainMenuCamera.WorldToScreenPoint(position);
+		Vector2 shiftedScreenPoint = mainMenuCamera.WorldToScreenPoint(position);
+		int height = (int)Mathf.Abs(shiftedScreenPoint.y - screenPoint.y);
+		screenPoint = mainMenuCamera.WorldToScreenPoint(position);
 		position.x += textFieldIPBoundaries.size.x;
-		vector2 = mainMenuCamera.WorldToScreenPoint(position);
-		int width = (int)Mathf.Abs(vector2.x - vector.x);
-		vector = mainMenuCamera.WorldToScreenPoint(position);
+		shiftedScreenPoint = mainMenuCamera.WorldToScreenPoint(position);
+		int width = (int)Mathf.Abs(shiftedScreenPoint.x - screenPoint.x);
+		screenPoint = mainMenuCamera.WorldToScreenPoint(position);
 		position.x += textFieldPortBoundaries.size.x;
-		vector2 = mainMenuCamera.WorldToScreenPoint(position);
+		shiftedScreenPoint = mainMenuCamera.WorldToScreenPoint(position);
 		position = textFieldIPBoundaries.transform.position;
 		position.x -= textFieldIPBoundaries.size.x / 2f;
 		position.y -= textFieldIPBoundaries.size.y / 2f;
-		vector = mainMenuCamera.WorldToScreenPoint(position);
-		int x = (int)vector.x;
-		int y = Screen.height - (int)vector.y;
+		screenPoint = mainMenuCamera.WorldToScreenPoint(position);
+		int x = (int)screenPoint.x;
+		int y = Screen.height - (int)screenPoint.y;
 		textFieldIPBounds = new Rect(x, y, width, height);
 	}
 
@@ -1170,8 +1170,7 @@ public class MainMenu : MonoBehaviour
 		CharacterSelectGroup.gameObject.SetActiveRecursively(state: false);
 		LoadingText.gameObject.active = true;
 		mainMenuCamera.cullingMask = 1 << 25;
-		int num = UnityEngine.Random.Range(0, 16);
-		Utils.ShowTip(tips, num);
+		Utils.ShowTip(tips, UnityEngine.Random.Range(0, 16));
 	}
 
 	private IEnumerator StartSurvivalLevel(GameMode survivalMode)
@@ -1218,7 +1217,7 @@ public class MainMenu : MonoBehaviour
 			saveGameOverwriteGroupBlack.gameObject.SetActiveRecursively(state: false);
 			ShowCharacterSelectMenu();
 			int survivalChar = EPP.GetInt("PPS_Character", 0);
-			TextMesh splitScreenPlayerNames = null;
+			TextMesh splitScreenPlayerNames;
 			switch (survivalChar)
 			{
 			case 0:
@@ -1792,7 +1791,7 @@ public class MainMenu : MonoBehaviour
 		serverCreatedGameMode = serverGameMode;
 		serverInitialized = false;
 		Network.InitializeSecurity();
-		if (Network.InitializeServer(32, listenPort, useNat: false) != NetworkConnectionError.NoError)
+		if (Network.InitializeServer(32, listenPort, useNat: USE_NAT) != NetworkConnectionError.NoError)
 		{
 			// No OnServerInitialized comes for a server that could not start (its port taken), so
 			// the menu is loaded again instead of waiting for it.
@@ -2352,15 +2351,14 @@ public class MainMenu : MonoBehaviour
 		{
 			animation.Play("clicked");
 		}
-		yield return new WaitForSeconds(0.3f);
+		yield return new WaitForSeconds(BUTTON_CLICKED_TIME);
 	}
 
 	private IEnumerator PlayButtonClickedAnimation(Collider button, AudioClip soundToPlay)
 	{
 		Utils.PlaySoundClip(base.audio, soundToPlay);
-		Animation animation = button.transform.GetChild(0).animation;
-		animation.Play("clicked");
-		yield return new WaitForSeconds(0.3f);
+		button.transform.GetChild(0).animation.Play("clicked");
+		yield return new WaitForSeconds(BUTTON_CLICKED_TIME);
 	}
 
 	private void OnGUI()
@@ -2375,8 +2373,8 @@ public class MainMenu : MonoBehaviour
 	private void ProcessHostData(HostInfo hostInfo, string inputString)
 	{
 		char[] separator = new char[1] { '~' };
-		string[] array = inputString.Split(separator);
-		if (array.Length > 9)
+		string[] fields = inputString.Split(separator);
+		if (fields.Length > 9)
 		{
 			int character;
 			int gameMode;
@@ -2387,9 +2385,9 @@ public class MainMenu : MonoBehaviour
 			int wave;
 			int port;
 			int version;
-			if (int.TryParse(array[1], out character) && int.TryParse(array[2], out gameMode) && Enum.IsDefined(typeof(GameMode), gameMode) && int.TryParse(array[3], out difficulty) && int.TryParse(array[4], out maxLevel) && int.TryParse(array[5], out scoreOrMoney) && float.TryParse(array[6], out timeSurvival) && int.TryParse(array[7], out wave) && int.TryParse(array[8], out port) && int.TryParse(array[9], out version))
+			if (int.TryParse(fields[1], out character) && int.TryParse(fields[2], out gameMode) && Enum.IsDefined(typeof(GameMode), gameMode) && int.TryParse(fields[3], out difficulty) && int.TryParse(fields[4], out maxLevel) && int.TryParse(fields[5], out scoreOrMoney) && float.TryParse(fields[6], out timeSurvival) && int.TryParse(fields[7], out wave) && int.TryParse(fields[8], out port) && int.TryParse(fields[9], out version))
 			{
-				hostInfo.serverName = array[0];
+				hostInfo.serverName = fields[0];
 				hostInfo.serverCharacter = Utils.CharacterName(character);
 				hostInfo.serverGameMode = (GameMode)gameMode;
 				hostInfo.difficulty = ((difficulty == 0) ? "EASY" : "HARD");
@@ -2491,9 +2489,7 @@ public class MainMenu : MonoBehaviour
 			{
 				foreach (HostInfo hostInfo in hostInfoMessagesReceived)
 				{
-					DateTime now = DateTime.Now;
-					TimeSpan timeSpan = now - hostInfo.messageReceivedTime;
-					if (timeSpan.TotalSeconds > (double)serverSlotTimeout)
+					if ((DateTime.Now - hostInfo.messageReceivedTime).TotalSeconds > (double)serverSlotTimeout)
 					{
 						hostInfoMessagesReceived.Remove(hostInfo);
 						break;
@@ -2531,34 +2527,32 @@ public class MainMenu : MonoBehaviour
 	private void StartBroadCastingServerInfo()
 	{
 		serverInitialized = true;
-		int num = 0;
+		int scoreOrMoney = 0;
 		switch (serverCreatedGameMode)
 		{
 		case GameMode.Arcade:
 		case GameMode.Mercenary:
-			num = EPP.GetInt("PP_TotalScore", 0);
+			scoreOrMoney = EPP.GetInt("PP_TotalScore", 0);
 			break;
 		case GameMode.SurvivalClassic:
 		case GameMode.SurvivalWave:
-			num = EPP.GetInt("PPS_Score", 0);
+			scoreOrMoney = EPP.GetInt("PPS_Score", 0);
 			break;
 		}
-		int num2 = 0;
-		int num3 = 0;
+		int maxLevelUnlocked = 0;
+		int levelRank;
 		timeSurvivalLevelInProgress = EPP.GetFloat("PPS_TimeLevel", 0f);
-		int num4 = EPP.GetInt("PPS_CurrentWave", 1);
+		int currentWave = EPP.GetInt("PPS_CurrentWave", 1);
 		for (int i = 1; i <= 7; i++)
 		{
-			num3 = EPP.GetInt("PP_RankLevel" + i, 0);
-			if (num3 != 5)
+			levelRank = EPP.GetInt("PP_RankLevel" + i, 0);
+			if (levelRank != 5)
 			{
-				num2 = i;
+				maxLevelUnlocked = i;
 			}
 		}
-		int num5 = EPP.GetInt("PP_Difficulty", 0);
-		string text = Network.player.ipAddress;
-		text = Utils.DeviceName;
-		lanBroadcastService.strToSend = text + "~" + playerOneCharacter + "~" + (int)serverCreatedGameMode + "~" + num5 + "~" + num2 + "~" + num + "~" + timeSurvivalLevelInProgress + "~" + num4 + "~" + Network.player.port + "~" + 14;
+		int difficulty = EPP.GetInt("PP_Difficulty", 0);
+		lanBroadcastService.strToSend = Utils.DeviceName + "~" + playerOneCharacter + "~" + (int)serverCreatedGameMode + "~" + difficulty + "~" + maxLevelUnlocked + "~" + scoreOrMoney + "~" + timeSurvivalLevelInProgress + "~" + currentWave + "~" + Network.player.port + "~" + 14;
 		lanBroadcastService.StartAnnounceBroadCasting();
 	}
 
@@ -2677,12 +2671,9 @@ public class MainMenu : MonoBehaviour
 		maxHostsToDisplay = hostsListButtonColliders.Length;
 		for (int i = 0; i < maxHostsToDisplay; i++)
 		{
-			Transform transform = hostsListButtonColliders[i].transform.Find("TextHeader");
-			hostListHeaders[i] = (TextMesh)transform.GetComponent(typeof(TextMesh));
-			transform = hostsListButtonColliders[i].transform.Find("TextStats");
-			hostListStats[i] = (TextMesh)transform.GetComponent(typeof(TextMesh));
-			transform = hostsListButtonColliders[i].transform.Find("Slot_Short_Thumb");
-			hostListThumbTransforms[i] = transform;
+			hostListHeaders[i] = (TextMesh)hostsListButtonColliders[i].transform.Find("TextHeader").GetComponent(typeof(TextMesh));
+			hostListStats[i] = (TextMesh)hostsListButtonColliders[i].transform.Find("TextStats").GetComponent(typeof(TextMesh));
+			hostListThumbTransforms[i] = hostsListButtonColliders[i].transform.Find("Slot_Short_Thumb");
 		}
 	}
 
@@ -2772,12 +2763,12 @@ public class MainMenu : MonoBehaviour
 	}
 
 	[RPC]
-	public void ShowLevelBubbleRPC(int j)
+	public void ShowLevelBubbleRPC(int levelIndex)
 	{
 	}
 
 	[RPC]
-	public void HideBubbleRPC(int j)
+	public void HideBubbleRPC(int bubbleNumber)
 	{
 	}
 
