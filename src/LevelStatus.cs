@@ -745,8 +745,7 @@ public class LevelStatus : MonoBehaviour
     }
 
     private int PickSpawnPoint() {
-        int pickedPosition = -1;
-        pickedPosition = Random.Range(0, spawnPositionsNumber);
+        int pickedPosition = Random.Range(0, spawnPositionsNumber);
         
         if (survivalMode) {
             // Survival spawn points move closer as difficulty rises: at difficulty 0.3 the limit
@@ -1851,52 +1850,51 @@ public class LevelStatus : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns true when no pooled object, bosses included, is active. The finished local is set
-    /// when an active one is found, so it means the opposite of its name.
+    /// Returns true when no pooled object, bosses included, is active.
     /// </summary>
     private bool AllEnemiesAreDead() {
-        bool finished = false;
-        if (!finished) {
+        bool enemyStillActive = false;
+        if (!enemyStillActive) {
             foreach (Transform en in poolBomberEnemies) {
                 if (en && en.gameObject.active) {
-                    finished = true;
+                    enemyStillActive = true;
                     break;
                 }
             }
         }
-        if (!finished) {
+        if (!enemyStillActive) {
             foreach (Transform en in poolFlamerEnemies) {
                 if (en && en.gameObject.active) {
-                    finished = true;
+                    enemyStillActive = true;
                     break;
                 }
             }
         }
-        if (!finished) {
+        if (!enemyStillActive) {
             foreach (Transform en in poolKamikazeEnemies) {
                 if (en && en.gameObject.active) {
-                    finished = true;
+                    enemyStillActive = true;
                     break;
                 }
             }
         }
-        if (!finished) {
+        if (!enemyStillActive) {
             foreach (Transform en in poolShootingEnemies) {
                 if (en && en.gameObject.active) {
-                    finished = true;
+                    enemyStillActive = true;
                     break;
                 }
             }
         }
-        if (!finished) {
+        if (!enemyStillActive) {
             foreach (Transform en in poolBoss) {
                 if (en && en.gameObject.active) {
-                    finished = true;
+                    enemyStillActive = true;
                     break;
                 }
             }
         }
-        if (!finished) {
+        if (!enemyStillActive) {
             return true;
         }
         return false;
@@ -2017,7 +2015,7 @@ public class LevelStatus : MonoBehaviour
     [RPC]
     public void RemoveEnemyFromListsByNetworkIDRPC(int aNetworkID, bool keyEnemy) {
         if (destructablesDictionary.ContainsKey(aNetworkID)) {
-            BaseDestructable tempDestructable = (BaseDestructable)destructablesDictionary[aNetworkID];
+            BaseDestructable tempDestructable = destructablesDictionary[aNetworkID];
             if(keyEnemy) {
                 keyEnemiesList.Remove(tempDestructable.gameObject);
             }else {

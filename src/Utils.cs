@@ -680,11 +680,11 @@ class Utils
 						}
 					}
 				
-				int aPlayerHit = EPP.GetInt("PPA_PlayerNotHit", 1);
+				int aPlayerNotHit = EPP.GetInt("PPA_PlayerNotHit", 1);
 				
 				// The argument order and count (12) must match the parameters of the receiving RPC
 				// method.
-				nv.RPC("SendPrefsToClientCampaignRPC", RPCMode.Others, player2Arcade, player2Mode, player2Difficulty, player2TotalScore, player2CurrentLevel, player2Character, player2WeaponA_new, player2WeaponB_new, player2WeaponC_new, player2WeaponGiven_new, player2TotalMoneyEarned, aPlayerHit);					
+				nv.RPC("SendPrefsToClientCampaignRPC", RPCMode.Others, player2Arcade, player2Mode, player2Difficulty, player2TotalScore, player2CurrentLevel, player2Character, player2WeaponA_new, player2WeaponB_new, player2WeaponC_new, player2WeaponGiven_new, player2TotalMoneyEarned, aPlayerNotHit);					
 				
 				
 				
@@ -848,7 +848,7 @@ class Utils
 	{
 			aSaveGameMenuGroup.gameObject.SetActiveRecursively(true);		
 			string difficultyMode, campaignArcade, characterText, levelModeText;
-			int totalScore, lives, levelMode;
+			int totalScore, lives, levelNumber;
 
 			if (EPP.GetInt("PP_GameInProgress", 0) == 1)
 					{
@@ -863,16 +863,16 @@ class Utils
 							if (aTimeLevelInProgress == 0.0f)
 								{
 									int CurrentLevel = 0;
-									int levelRank1 = 0;
+									int levelRank;
 									for (int i_a = 1; i_a <= 7; i_a++)
 									{
-										levelRank1 = EPP.GetInt("PP_RankLevel" + (i_a),0);
-										if (levelRank1 != 5)
+										levelRank = EPP.GetInt("PP_RankLevel" + (i_a),0);
+										if (levelRank != 5)
 										{
 											CurrentLevel = i_a;
 										}
 									}
-									levelMode = CurrentLevel;
+									levelNumber = CurrentLevel;
 									// PP_Arcade 0 is labelled Arcade with a six-digit padded score
 									// (4200 shows as "004200"). Otherwise it is labelled Mercenary
 									// and shows money with "$".
@@ -888,18 +888,18 @@ class Utils
 										}
 												// Levels are numbered from 1 while LEVEL_NAMES is
 												// indexed from 0.
-												autosaveSlotStoryHeaderText.text = Cnst.LEVEL_NAMES[levelMode - 1] + " - AutoSave";
+												autosaveSlotStoryHeaderText.text = Cnst.LEVEL_NAMES[levelNumber - 1] + " - AutoSave";
 												
 												// Co-op text names both characters and leaves out
 												// the lives count.
 												if (EPP.GetInt("PP_COOP", 0) == 0)
 												{autosaveSlotStoryText.text = characterText + "\n" + campaignArcade + difficultyMode + "\n" + lives.ToString() + " Lives | " + levelModeText;}
 												else {autosaveSlotStoryText.text =  characterText + " & " + CharacterName(EPP.GetInt("PP_Character_P2", 0)) + "\n" + campaignArcade + difficultyMode + "\n" +  levelModeText;}
-												autosaveSlotStoryThumb.renderer.material.mainTexture = (Texture)Resources.Load("Thumb_L"+(levelMode), typeof(Texture));
+												autosaveSlotStoryThumb.renderer.material.mainTexture = (Texture)Resources.Load("Thumb_L"+(levelNumber), typeof(Texture));
 								}
 								else if (aTimeLevelInProgress != 0.0f)
 								{
-									levelMode = EPP.GetInt("PP_CurrentLevel", 1);
+									levelNumber = EPP.GetInt("PP_CurrentLevel", 1);
 									int levelInProgressGameModeScore = EPP.GetInt("PP_Score", 0);
 									if (EPP.GetInt("PP_Arcade", 0) == 0)
 									{
@@ -913,7 +913,7 @@ class Utils
 										campaignArcade = "Mercenary | "; 
 										levelModeText = "$" + (totalScore+levelInProgressGameModeScore).ToString();
 									}	
-										autosaveSlotStoryHeaderText.text = Cnst.LEVEL_NAMES[levelMode - 1] + " - AutoSave";
+										autosaveSlotStoryHeaderText.text = Cnst.LEVEL_NAMES[levelNumber - 1] + " - AutoSave";
 									    if (EPP.GetInt("PP_COOP", 0) == 0)
 											{
 												// The int cast binds to the time before dividing, so
@@ -999,9 +999,9 @@ class Utils
 											lives = EPP.GetInt("PP_Lives" + i, 0);
 											
 											// Every saved game has a level number for pausemenu, the game, and so on
-											levelMode = EPP.GetInt("PP_CurrentLevel" + i, 0);
+											levelNumber = EPP.GetInt("PP_CurrentLevel" + i, 0);
 											
-                                            saveSlotHeaderText[i].text = Cnst.LEVEL_NAMES[levelMode - 1];
+                                            saveSlotHeaderText[i].text = Cnst.LEVEL_NAMES[levelNumber - 1];
 											if (EPP.GetInt("PP_COOP"+i, 0) == 0)
 											{
 												saveSlotText[i].text = characterText + "\n" + campaignArcade + difficultyMode + "\n" + lives.ToString() + " Lives | " + levelModeText;
@@ -1010,7 +1010,7 @@ class Utils
 											{
 												saveSlotText[i].text = characterText + " & " + CharacterName(EPP.GetInt("PP_Character_P2" + i, 0)) + "\n" + campaignArcade + difficultyMode + "\n" + levelModeText;
 											}
-											saveSlotThumb[i].renderer.material.mainTexture = (Texture)Resources.Load("Thumb_L"+ (levelMode), typeof(Texture));
+											saveSlotThumb[i].renderer.material.mainTexture = (Texture)Resources.Load("Thumb_L"+ (levelNumber), typeof(Texture));
                                             aEmptySlots[i].SetActiveRecursively(false);
                                  }
                                  else
