@@ -769,7 +769,6 @@ public class LevelSelectMenu : MonoBehaviour {
             LevelNameText.gameObject.active = false;
         }
         int aLevelRank;
-        int aLevelRankNumber;
         int nbCompleted = 0;
         if (arcadeMode)
         {
@@ -1089,10 +1088,9 @@ public class LevelSelectMenu : MonoBehaviour {
             gameMode = GameMode.Mercenary;
         }
         //campaign specific
-        int totalScore = 0;
-        totalScore = EPP.GetInt("PP_TotalScore", 0);
+        int totalScore = EPP.GetInt("PP_TotalScore", 0);
         int maxLevelCompleted = 0;
-        int aRank = 0;
+        int aRank;
         timeSurvivalLevelInProgress = EPP.GetFloat("PPS_TimeLevel", 0);
         int currentWaveMaxCompleted = EPP.GetInt("PPS_CurrentWave", 1);
         // maxLevelCompleted is the highest level from 1 to 7 whose rank is not 5. A missing key
@@ -1116,24 +1114,24 @@ public class LevelSelectMenu : MonoBehaviour {
 
     private void ShowLoadingScreen()
     {
-        bool sendConnectionStatus;
+        bool loadingScreenAllowed;
         if (isWifiNetworkGame)
         {
             // A host with an unready client shows no loading screen.
             if (Network.isClient || (Network.isServer && clientIsReady))
             {
-                sendConnectionStatus = true;
+                loadingScreenAllowed = true;
             }
             else
             {
-                sendConnectionStatus = false;
+                loadingScreenAllowed = false;
             }
         }
         else
         {
-            sendConnectionStatus = true;
+            loadingScreenAllowed = true;
         }
-        if (sendConnectionStatus)
+        if (loadingScreenAllowed)
         {
             backButton.gameObject.SetActiveRecursively(false);
             saveButton.gameObject.SetActiveRecursively(false);
@@ -1144,8 +1142,7 @@ public class LevelSelectMenu : MonoBehaviour {
             SwitchCameraCullingMask();
             LoadingText.gameObject.active = true;
             // The integer Random.Range excludes the upper bound, so tips 0 to 15 can be shown.
-            int tipToShow = Random.Range(0, 16);
-            Utils.ShowTip(tips, tipToShow);
+            Utils.ShowTip(tips, Random.Range(0, 16));
         }
     }
 
@@ -1156,15 +1153,15 @@ public class LevelSelectMenu : MonoBehaviour {
     }
 
     [RPC]
-    public void ShowLevelBubbleRPC(int j)
+    public void ShowLevelBubbleRPC(int levelIndex)
     {
-        ShowLevelBubble(j);
+        ShowLevelBubble(levelIndex);
     }
 
     [RPC]
-    public void HideBubbleRPC(int j)
+    public void HideBubbleRPC(int bubbleNumber)
     {
-        StartCoroutine(HideBubble(j));
+        StartCoroutine(HideBubble(bubbleNumber));
     }
 
     #endregion
@@ -1174,8 +1171,7 @@ public class LevelSelectMenu : MonoBehaviour {
     private IEnumerator PlayButtonClickedAnimation(Collider button)
     {
         Utils.PlaySoundClip(audio, soundClick);
-        Animation animToPlay = button.transform.GetChild(0).animation;
-        animToPlay.Play("clicked");
+        button.transform.GetChild(0).animation.Play("clicked");
         yield return new WaitForSeconds(0.3f);
     }
     private IEnumerator UpdateTouch()
@@ -1593,15 +1589,15 @@ public class LevelSelectMenu : MonoBehaviour {
         LoadLevelGameplay();
     }
 
-    private void ShowLevelBubble(int j)
+    private void ShowLevelBubble(int levelIndex)
     {
         StartCoroutine(DeactivateBuyBubble());
-        currentBubbleRect = levelBubbleClickRect[j];
-        levelBubbleClickRect[j].gameObject.SetActiveRecursively(true);
-        levelBubbleClickRect[j].animation.Play("appear");
+        currentBubbleRect = levelBubbleClickRect[levelIndex];
+        levelBubbleClickRect[levelIndex].gameObject.SetActiveRecursively(true);
+        levelBubbleClickRect[levelIndex].animation.Play("appear");
         if (Utils.PlaystationPhone)
         {
-            ColliderNode.SetCurrentNodeColliderTo(ref currentColliderNode, levelBubbleClickRectNode[j]);
+            ColliderNode.SetCurrentNodeColliderTo(ref currentColliderNode, levelBubbleClickRectNode[levelIndex]);
         }
         escapeColliderNode = dummyBubbleNode;
     }

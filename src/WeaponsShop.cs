@@ -499,10 +499,10 @@ public class WeaponsShop : MonoBehaviour
 		{
 			startedDragging = false;
 
-			Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(
+			Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 				new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-			StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+			StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 			draggingWeapon = false;
 		}
 
@@ -812,10 +812,10 @@ public class WeaponsShop : MonoBehaviour
 						}
 						else
 						{
-							Vector3 manCenterPosNormalized = CameraRayCaster.ScreenToWorldPoint(
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 							new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-							StartCoroutine(DragIconFadeMove(manCenterPosNormalized, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 					else if (WeaponSlotB == hitCollider)
@@ -849,10 +849,10 @@ public class WeaponsShop : MonoBehaviour
 						}
 						else
 						{
-							Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 							new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-							StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 					else if (WeaponSlotC == hitCollider)
@@ -886,10 +886,10 @@ public class WeaponsShop : MonoBehaviour
 						}
 						else
 						{
-							Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 							new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-							StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 					else if (WeaponSlotA_P2 == hitCollider)
@@ -925,10 +925,10 @@ public class WeaponsShop : MonoBehaviour
 						}
 						else
 						{
-							Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 							new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-							StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 					else if (WeaponSlotB_P2 == hitCollider)
@@ -963,10 +963,10 @@ public class WeaponsShop : MonoBehaviour
 						}
 						else
 						{
-							Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 							new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-							StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 					else if (WeaponSlotC_P2 == hitCollider)
@@ -1001,10 +1001,10 @@ public class WeaponsShop : MonoBehaviour
 						}
 						else
 						{
-							Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(
 							new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
 
-							StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 					else
@@ -1029,8 +1029,8 @@ public class WeaponsShop : MonoBehaviour
 
 						if (draggedOutOfSpace)
 						{
-							Vector3 auxVec = CameraRayCaster.ScreenToWorldPoint(new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
-							StartCoroutine(DragIconFadeMove(auxVec, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
+							Vector3 releasePosition = CameraRayCaster.ScreenToWorldPoint(new Vector3(touch.position.x, touch.position.y, initialZPosForWeaponDragging));
+							StartCoroutine(DragIconFadeMove(releasePosition, WeaponIconSlots[weaponSlotBeingDragged].transform.position, 1, false));
 						}
 					}
 
@@ -1063,7 +1063,7 @@ public class WeaponsShop : MonoBehaviour
 		currentWeaponDetails = weaponIndex;
 		WeaponBubbleGroup.SetActiveRecursively(true);
 
-		int a, b;
+		int stat, upgradedStat;
 
 		for(int i = 0; i < 7; i++)
 		{
@@ -1086,16 +1086,16 @@ public class WeaponsShop : MonoBehaviour
 			UpgradeText.text = "Buy";
 			WeaponCostText.text = "$" + weaponStats[weaponIndex].weaponCost.ToString();
 
-			a = weaponStats[weaponIndex].weaponSpeed;
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponSpeed;
+			for (int i = 0; i < stat; i++)
 				SpeedCircleFull[i].renderer.enabled = true;
 
-			a = weaponStats[weaponIndex].weaponPower;			
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponPower;			
+			for (int i = 0; i < stat; i++)
 				PowerCircleFull[i].renderer.enabled = true;
 
-			a = weaponStats[weaponIndex].weaponRange;
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponRange;
+			for (int i = 0; i < stat; i++)
 				RangeCircleFull[i].renderer.enabled = true;
 		}
 		else if (weaponStats[weaponIndex].weaponUpgradeIndex != 0)
@@ -1108,25 +1108,25 @@ public class WeaponsShop : MonoBehaviour
 			UpgradeText.text = "Upgrade";
 			WeaponCostText.text = "$" + weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponCost.ToString();
 
-			a = weaponStats[weaponIndex].weaponSpeed;			
-			b = weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponSpeed;			
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponSpeed;			
+			upgradedStat = weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponSpeed;			
+			for (int i = 0; i < stat; i++)
 				SpeedCircleFull[i].renderer.enabled = true;
-			for (int i = a; i < b; i++)
+			for (int i = stat; i < upgradedStat; i++)
 				SpeedCircleEmpty[i].renderer.enabled = true;
 
-			a = weaponStats[weaponIndex].weaponPower;			
-			b = weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponPower;			
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponPower;			
+			upgradedStat = weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponPower;			
+			for (int i = 0; i < stat; i++)
 				PowerCircleFull[i].renderer.enabled = true;
-			for (int i = a; i < b; i++)
+			for (int i = stat; i < upgradedStat; i++)
 				PowerCircleEmpty[i].renderer.enabled = true;
 
-			a = weaponStats[weaponIndex].weaponRange;			
-			b = weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponRange;			
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponRange;			
+			upgradedStat = weaponStats[weaponStats[weaponIndex].weaponUpgradeIndex].weaponRange;			
+			for (int i = 0; i < stat; i++)
 				RangeCircleFull[i].renderer.enabled = true;
-			for (int i = a; i < b; i++)
+			for (int i = stat; i < upgradedStat; i++)
 				RangeCircleEmpty[i].renderer.enabled = true;
 		}
 		else
@@ -1137,16 +1137,16 @@ public class WeaponsShop : MonoBehaviour
 
 			WeaponNameText.text = weaponStats[weaponIndex].weaponName;
 
-			a = weaponStats[weaponIndex].weaponSpeed;
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponSpeed;
+			for (int i = 0; i < stat; i++)
 				SpeedCircleFull[i].renderer.enabled = true;
 
-			a = weaponStats[weaponIndex].weaponPower;
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponPower;
+			for (int i = 0; i < stat; i++)
 				PowerCircleFull[i].renderer.enabled = true;
 
-			a = weaponStats[weaponIndex].weaponRange;
-			for (int i = 0; i < a; i++)
+			stat = weaponStats[weaponIndex].weaponRange;
+			for (int i = 0; i < stat; i++)
 				RangeCircleFull[i].renderer.enabled = true;
 		}
 	}
@@ -1608,8 +1608,7 @@ public class WeaponsShop : MonoBehaviour
 		{
 			cTime -= (fadeTimerIncrement * Time.deltaTime);
 			// shift to the original position
-			Vector3 currentPos = Vector3.Lerp(endPosition, startPosition, cTime / timerFade);
-			WeaponDragging.transform.position = currentPos;
+			WeaponDragging.transform.position = Vector3.Lerp(endPosition, startPosition, cTime / timerFade);
 
 			yield return null;
 		}
