@@ -45,12 +45,12 @@ public class BundleLoader {
 	/// Only IDs below assetBundleNames.Length are checked, so Tex bundles never count.
 	/// </summary>
 	public static int CheckNumberOfBundlesToDownload() {
-		int returnVal = 0;
+		int bundlesToDownload = 0;
 		for (int i = 0; i < assetBundleNames.Length; i++) {
 			if (!BundleAlreadyDownloaded(i)) {
-				returnVal++;
+				bundlesToDownload++;
 			}
 		}
-		return returnVal;
+		return bundlesToDownload;
 	}
 }

@@ -21,7 +21,7 @@ public class CreateServerScene : MonoBehaviour {
 	{
 
 	// A port already in use or a blocked broadcast throws here and yields false.
-	u = new UdpClient(Convert.ToInt32(7233));
+	u = new UdpClient(7233);
 	u.EnableBroadcast = true;
 	Byte[] senddata = Encoding.Unicode.GetBytes("connection test");	
 	u.Send(senddata, senddata.Length, new IPEndPoint(IPAddress.Parse(Environment.GetEnvironmentVariable("GAME_NET_ADDRESS") ?? IPAddress.Broadcast.ToString()),7233));

@@ -242,7 +242,7 @@ public class LocalHighScore : MonoBehaviour {
 		easyLeaderBoard.text = string.Empty;
 		hardLeaderBoard.text = string.Empty;
 		
-		string moneySymbol = "$";
+		string moneySymbol;
 		
 		if(arcadeGameMode)
 			moneySymbol = string.Empty;

@@ -61,13 +61,13 @@ public class SpawnHouse : BaseDestructable
 	{
 		if (deadReplacement)
 		{
-			Vector3 positionShift = transform.position;
+			Vector3 housePosition = transform.position;
 			// Counts as close within 20 units of player one, or of player two in split screen;
 			// distances are compared squared to avoid a square root.
-			if (((AManager.instance != null) && (((positionShift - levelStatus.CachedMainController.PlayerOneTransform.position).sqrMagnitude) < 20.0f * 20.0f))
-				|| (AManager.instance.SplitScreen && ((positionShift - levelStatus.CachedMainController.PlayerTwoTransform.position).sqrMagnitude < 20.0f * 20.0f)))
+			if (((AManager.instance != null) && (((housePosition - levelStatus.CachedMainController.PlayerOneTransform.position).sqrMagnitude) < 20.0f * 20.0f))
+				|| (AManager.instance.SplitScreen && ((housePosition - levelStatus.CachedMainController.PlayerTwoTransform.position).sqrMagnitude < 20.0f * 20.0f)))
 			{
-				Vector3 viewportPoint = levelStatus.CachedMainController.mainCamera.WorldToViewportPoint(positionShift);
+				Vector3 viewportPoint = levelStatus.CachedMainController.mainCamera.WorldToViewportPoint(housePosition);
 				
 				// The lower bound is 0.1 rather than 0, so a house in the bottom tenth of the
 				// viewport is not added.

@@ -389,7 +389,7 @@ public class StoryEnd : MonoBehaviour
 		easyLeaderBoard.text = string.Empty;
 		hardLeaderBoard.text = string.Empty;
 		
-		string dollar = "$";
+		string dollar;
 		if (arcadeGameMode) dollar = string.Empty;
 		else dollar = "$";
 		
