@@ -1689,60 +1689,60 @@ public class MainController : MonoBehaviour
 	
 	private void InitCharacterIcon(int currentCharacter, int playerNumber)
 	{
-		Texture2D headBobTexture;
+		Texture2D headTexture;
 
 		// Characters 0, 1, 2 and 6 have live icons, and 3, 4, 5 and 7 are their dead forms. Any
 		// other value uses Bob's live icon.
 		switch (currentCharacter) {
 
 		case 0:
-			headBobTexture = (Texture2D) Resources.Load("Head_Bob", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Bob", typeof(Texture2D));
 			break;
 		case 1:
-			headBobTexture = (Texture2D) Resources.Load("Head_JohnGore", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_JohnGore", typeof(Texture2D));
 			break;
 		case 2:
-			headBobTexture = (Texture2D) Resources.Load("Head_Scotish", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Scotish", typeof(Texture2D));
 			break;
 			
 		case 3:
-			headBobTexture = (Texture2D) Resources.Load("Head_Bob_Dead", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Bob_Dead", typeof(Texture2D));
 			break;
 		case 4:
-			headBobTexture = (Texture2D) Resources.Load("Head_JohnGore_Dead", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_JohnGore_Dead", typeof(Texture2D));
 			break;
 		case 5:
-			headBobTexture = (Texture2D) Resources.Load("Head_Scotish_Dead", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Scotish_Dead", typeof(Texture2D));
 			break;
 		case 6:
-			headBobTexture = (Texture2D) Resources.Load("Head_Santa", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Santa", typeof(Texture2D));
 			break;
 		case 7:
-			headBobTexture = (Texture2D) Resources.Load("Head_Santa_Dead", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Santa_Dead", typeof(Texture2D));
 			break;
 		default:
-			headBobTexture = (Texture2D) Resources.Load("Head_Bob", typeof(Texture2D));
+			headTexture = (Texture2D) Resources.Load("Head_Bob", typeof(Texture2D));
 			break;
 			
 		}
 		
-		if (headBobTexture) {
+		if (headTexture) {
 			// GetPixels needs a readable texture, and SetPixels needs exactly 64 × 64 = 4096
 			// colours for the block.
-			Color[] headBobTexturePixels = headBobTexture.GetPixels();
+			Color[] headTexturePixels = headTexture.GetPixels();
 
 			// In player one's atlas, player one's head goes at (192, 0), player two's at (192,
 			// 64), and the co-op partner's at (128, 64). Any other number writes nothing.
 			switch (playerNumber) {
 			case 1:
-				PlayerOneUI.GuiAtlas.SetPixels(192, 0, 64, 64, headBobTexturePixels);
+				PlayerOneUI.GuiAtlas.SetPixels(192, 0, 64, 64, headTexturePixels);
 				break;
 			case 2:
-				PlayerOneUI.GuiAtlas.SetPixels(192, 64, 64, 64, headBobTexturePixels);
+				PlayerOneUI.GuiAtlas.SetPixels(192, 64, 64, 64, headTexturePixels);
 				break;
 			//Co-Op player two
 			case 3:
-				PlayerOneUI.GuiAtlas.SetPixels(128, 64, 64, 64, headBobTexturePixels);
+				PlayerOneUI.GuiAtlas.SetPixels(128, 64, 64, 64, headTexturePixels);
 				break;
 
 			}

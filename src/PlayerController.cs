@@ -1501,52 +1501,52 @@ public class PlayerController : MonoBehaviour {
 		chainSawDamageL2 = chainSawDamageL2 * powerUpDamageMultiplier;
 		
 		// soldier
-		int rocketPoolCountTemp = rocketPoolParentL1.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		int poolCount = rocketPoolParentL1.childCount;
+		for (int i=0;i<poolCount;i++) {
 			BulletReact currentRocketComponent = (BulletReact) rocketPoolParentL1.GetChild(i).GetComponent(typeof(BulletReact));
 			currentRocketComponent.explosionDamage = rocketDamageL1 * powerUpDamageMultiplier;
 		}
-		rocketPoolCountTemp = rocketPoolParentL2.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = rocketPoolParentL2.childCount;
+		for (int i=0;i<poolCount;i++) {
 			BulletReact currentRocketComponent = (BulletReact) rocketPoolParentL2.GetChild(i).GetComponent(typeof(BulletReact));
 			currentRocketComponent.explosionDamage = rocketDamageL2 * powerUpDamageMultiplier;
 		}
-		rocketPoolCountTemp = rocketPoolParentL3.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = rocketPoolParentL3.childCount;
+		for (int i=0;i<poolCount;i++) {
 			BulletReact currentRocketComponent = (BulletReact) rocketPoolParentL3.GetChild(i).GetComponent(typeof(BulletReact));
 			currentRocketComponent.explosionDamage = rocketDamageL3 * powerUpDamageMultiplier;
 		}
 		
 		// archer
-		rocketPoolCountTemp = arrowsPoolParentL1.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = arrowsPoolParentL1.childCount;
+		for (int i=0;i<poolCount;i++) {
 			ArrowReact currentArrowComponent = (ArrowReact) arrowsPoolParentL1.GetChild(i).GetComponent(typeof(ArrowReact));
 			currentArrowComponent.explosionDamage = arrowDamageL1 * powerUpDamageMultiplier;
 		}
-		rocketPoolCountTemp = arrowsPoolParentL2.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = arrowsPoolParentL2.childCount;
+		for (int i=0;i<poolCount;i++) {
 			ArrowReact currentArrowComponent = (ArrowReact) arrowsPoolParentL2.GetChild(i).GetComponent(typeof(ArrowReact));
 			currentArrowComponent.explosionDamage = arrowDamageL2 * powerUpDamageMultiplier;
 		}
 		
 		// throwing
-		rocketPoolCountTemp = grenadePoolParent.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = grenadePoolParent.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) grenadePoolParent.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = grenadeDamage * powerUpDamageMultiplier;
 		}
-		rocketPoolCountTemp = bombPoolParentL1.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = bombPoolParentL1.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) bombPoolParentL1.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = bombDamageL1 * powerUpDamageMultiplier;
 		}
-		rocketPoolCountTemp = bombPoolParentL2.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = bombPoolParentL2.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) bombPoolParentL2.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = bombDamageL2 * powerUpDamageMultiplier;
 		}
-		rocketPoolCountTemp = molotovPoolParent.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = molotovPoolParent.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) molotovPoolParent.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = molotovDamage * powerUpDamageMultiplier;
 		}					
@@ -1584,52 +1584,52 @@ public class PlayerController : MonoBehaviour {
 		}
 
 		// soldier
-		rocketPoolCountTemp = rocketPoolParentL1.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = rocketPoolParentL1.childCount;
+		for (int i=0;i<poolCount;i++) {
 			BulletReact currentRocketComponent = (BulletReact) rocketPoolParentL1.GetChild(i).GetComponent(typeof(BulletReact));
 			currentRocketComponent.explosionDamage = rocketDamageL1;
 		}
-		rocketPoolCountTemp = rocketPoolParentL2.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = rocketPoolParentL2.childCount;
+		for (int i=0;i<poolCount;i++) {
 			BulletReact currentRocketComponent = (BulletReact) rocketPoolParentL2.GetChild(i).GetComponent(typeof(BulletReact));
 			currentRocketComponent.explosionDamage = rocketDamageL2;
 		}
-		rocketPoolCountTemp = rocketPoolParentL3.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = rocketPoolParentL3.childCount;
+		for (int i=0;i<poolCount;i++) {
 			BulletReact currentRocketComponent = (BulletReact) rocketPoolParentL3.GetChild(i).GetComponent(typeof(BulletReact));
 			currentRocketComponent.explosionDamage = rocketDamageL3;
 		}
 		
 		// archer
-		rocketPoolCountTemp = arrowsPoolParentL1.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = arrowsPoolParentL1.childCount;
+		for (int i=0;i<poolCount;i++) {
 			ArrowReact currentArrowComponent = (ArrowReact) arrowsPoolParentL1.GetChild(i).GetComponent(typeof(ArrowReact));
 			currentArrowComponent.explosionDamage = arrowDamageL1;
 		}
-		rocketPoolCountTemp = arrowsPoolParentL2.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = arrowsPoolParentL2.childCount;
+		for (int i=0;i<poolCount;i++) {
 			ArrowReact currentArrowComponent = (ArrowReact) arrowsPoolParentL2.GetChild(i).GetComponent(typeof(ArrowReact));
 			currentArrowComponent.explosionDamage = arrowDamageL2;
 		}
 		
 		// throwing
-		rocketPoolCountTemp = grenadePoolParent.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = grenadePoolParent.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) grenadePoolParent.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = grenadeDamage;
 		}
-		rocketPoolCountTemp = bombPoolParentL1.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = bombPoolParentL1.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) bombPoolParentL1.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = bombDamageL1;
 		}
-		rocketPoolCountTemp = bombPoolParentL2.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = bombPoolParentL2.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) bombPoolParentL2.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = bombDamageL2;
 		}
-		rocketPoolCountTemp = molotovPoolParent.childCount;
-		for (int i=0;i<rocketPoolCountTemp;i++) {
+		poolCount = molotovPoolParent.childCount;
+		for (int i=0;i<poolCount;i++) {
 			GrenadeReact currentGrenadeComponent = (GrenadeReact) molotovPoolParent.GetChild(i).GetComponent(typeof(GrenadeReact));
 			currentGrenadeComponent.explosionDamage = molotovDamage;
 		}					
